@@ -1,0 +1,288 @@
+using System;
+using System.Collections;
+
+
+using System.Text.RegularExpressions;
+
+using System.Drawing;
+using System.Windows.Forms;
+
+using System.Dynamic;
+
+
+namespace jjj
+{
+    [Serializable]
+    public class open23 : System.Windows.Forms.Form
+    {
+        public static object HandleOpenRequest(object g)
+        {
+            object oi = null;
+
+            if (!System.Convert.ToString(g).StartsWith("`", StringComparison.Ordinal))
+            {
+                g = "`22" + g;
+            }
+
+
+            object f = ScriptBridge.ExtractDelimited(g, "22");
+
+            string str = "";
+            IDictionary registry = (IDictionary)open23.PopupRegistry;
+
+            switch (System.Convert.ToString(f))
+            {
+                case "go":
+
+                    object id = ScriptBridge.ExtractDelimited(g, "id");
+                    if (System.Convert.ToString(id) == "")
+                    {
+                        new open23(g).Show(AppHost.client.AppSettings.fm1.Owner);
+                    }
+                    else
+                    {
+                        if (System.Convert.ToString(open23.openstr).IndexOf("`" + id + "`", StringComparison.Ordinal) == -1)
+                        {
+                            registry[id] = new open23(g);
+                            if (registry[id] is System.Windows.Forms.Form)
+                                ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                            else
+                                ((dynamic)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                        }
+                        else
+                        {
+                            str = AppHost.client.WebPage.urlWork(System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ur")));
+
+                            object browser = ((dynamic)registry[id]).WebBrowserControl;
+                            if (browser is TabPanel)
+                                ((TabPanel)browser).Navigate(str);
+                            else
+                                ((dynamic)browser).Navigate(str);
+                        }
+                    }
+
+
+                    break;
+                case "new":
+
+                    id = ScriptBridge.ExtractDelimited(g, "id");
+                    if (System.Convert.ToString(id) == "")
+                    {
+                        open23 fm = new open23(g);
+                        if (System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ty")) == "msg")
+                        {
+                            fm.TopMost = true;
+                            fm.Show();
+                        }
+                        else
+                        {
+                            fm.Show(AppHost.client.AppSettings.fm1.Owner);
+                        }
+                    }
+                    else
+                    {
+                        if (System.Convert.ToString(open23.openstr).IndexOf("`" + id + "`", StringComparison.Ordinal) == -1)
+                        {
+                            registry[id] = new open23(g);
+
+                            if (System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ty")) == "msg")
+                            {
+
+                                if (registry[id] is System.Windows.Forms.Form)
+                                    ((System.Windows.Forms.Form)registry[id]).TopMost = true;
+                                else
+                                    ((dynamic)registry[id]).TopMost = true;
+
+                                if (registry[id] is System.Windows.Forms.Control)
+                                    ((System.Windows.Forms.Control)registry[id]).Show();
+                                else
+                                    ((dynamic)registry[id]).Show();
+                            }
+                            else
+                            {
+                                if (registry[id] is System.Windows.Forms.Form)
+                                    ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                                else
+                                    ((dynamic)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                            }
+
+
+                        }
+                    }
+
+
+
+                    break;
+                case "get":
+                    id = ScriptBridge.ExtractDelimited(g, "id");
+                    if (registry[id] == null || registry[id] is System.DBNull)
+                        oi = null;
+                    else
+                        oi = registry[id];
+                    break;
+                case "close":
+                    id = ScriptBridge.ExtractDelimited(g, "id");
+                    if (!(registry[id] == null || registry[id] is DBNull))
+                    {
+                        if (registry[id] is System.Windows.Forms.Form)
+                            ((System.Windows.Forms.Form)registry[id]).Close();
+                        else
+                            ((dynamic)registry[id]).Close();
+                    }
+                    break;
+            }
+            return oi;
+        }
+
+
+        public static object PopupRegistry = new Hashtable();
+        public static object openstr = "`";
+
+
+
+        public object WebBrowserControl;
+        public object QueryArgs;
+
+        public open23(object n)
+        {
+
+
+            QueryArgs = n;
+            object id = ScriptBridge.ExtractDelimited(n, "id");
+
+            WebBrowserControl = new WebBrowser();
+            this.SuspendLayout();
+            // 
+            // webBrowser1 
+            // 
+
+            ((WebBrowser)WebBrowserControl).Dock = DockStyle.Fill;
+
+            ((WebBrowser)WebBrowserControl).Location = new Point(0, 0);
+            ((WebBrowser)WebBrowserControl).MinimumSize = new System.Drawing.Size(20, 20);
+            ((WebBrowser)WebBrowserControl).Name = "webBrowser1";
+            ((WebBrowser)WebBrowserControl).Size = new Size(392, 359);
+            ((WebBrowser)WebBrowserControl).TabIndex = 0;
+
+
+
+            object w3 = ScriptBridge.ExtractDelimited(QueryArgs, "w3");
+            object h3 = ScriptBridge.ExtractDelimited(QueryArgs, "h3");
+            if (System.Convert.ToString(w3) == "")
+                w3 = 392;
+            if (System.Convert.ToString(h3) == "")
+                h3 = 359;
+
+
+            Size cs = new Size((int)Microsoft.JScript.Convert.Coerce2(w3, TypeCode.Int32, false), (int)Microsoft.JScript.Convert.Coerce2(h3, TypeCode.Int32, false));
+            this.ClientSize = cs;
+
+
+            this.Controls.Add((Control)WebBrowserControl);
+
+
+            object ty = ScriptBridge.ExtractDelimited(QueryArgs, "ty");
+            if (System.Convert.ToString(ty) == "")
+                this.FormBorderStyle = FormBorderStyle.SizableToolWindow;
+            else if (System.Convert.ToString(ty) == "none" || System.Convert.ToString(ty) == "2")
+                this.FormBorderStyle = FormBorderStyle.None;
+
+
+            this.Name = "open23" + id;
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.Text = System.Convert.ToString(ScriptBridge.ExtractDelimited(QueryArgs, "01"));
+            this.StartPosition = FormStartPosition.CenterScreen;
+
+            ((WebBrowser)WebBrowserControl).ObjectForScripting = AppHost.client.AppSettings.fm1;
+
+            if (AppHost.client.ClientData.Gt3(System.Convert.ToString(QueryArgs), "tp") == "1")
+                this.TopMost = true;
+
+            string url = AppHost.client.ClientData.Gt3(System.Convert.ToString(QueryArgs), "ur");
+            if (url != "")
+            {
+                url = AppHost.client.WebPage.urlWork(url);
+                if (WebBrowserControl is TabPanel)
+                    ((TabPanel)WebBrowserControl).Navigate(url);
+                else
+                    ((dynamic)WebBrowserControl).Navigate(url);
+            }
+
+            this.ResumeLayout(false);
+            if (System.Convert.ToString(id) != "")
+                open23.openstr = System.Convert.ToString(open23.openstr) + id + "`";
+
+
+            FormClosing += new FormClosingEventHandler(thisclose);
+
+        }
+
+
+        public virtual void thisclose(object sender, FormClosingEventArgs e)
+        {
+            object id = ScriptBridge.ExtractDelimited(QueryArgs, "id");
+            if (System.Convert.ToString(id) == "")
+                return;
+            open23.openstr = new Regex(Regex.Escape("`" + id + "`")).Replace(System.Convert.ToString(open23.openstr), "`", 1);
+        }
+    }
+
+    [Serializable]
+    public class ScriptableWebBrowser : System.Windows.Forms.WebBrowser
+    {
+        public static void DocumentTitleChanged3() { }
+
+        public static void newWin(object g)
+        {
+        }
+
+        private void z()
+        {
+        }
+
+        public ScriptableWebBrowser()
+        {
+            this.z();
+        }
+    }
+
+    [Serializable]
+    public class edit5
+    {
+        private void z()
+        {
+        }
+
+        public edit5()
+        {
+            this.z();
+        }
+    }
+
+    [Serializable]
+    public class iframe5
+    {
+        private void z()
+        {
+        }
+
+        public iframe5()
+        {
+            this.z();
+        }
+    }
+
+    [Serializable]
+    public class FunctionHost
+    {
+        private void z()
+        {
+        }
+
+        public FunctionHost()
+        {
+            this.z();
+        }
+    }
+}
