@@ -3,9 +3,10 @@ using Microsoft.JScript;
 using Microsoft.JScript.Vsa;
 using System.Windows.Forms;
 using Convert = Microsoft.JScript.Convert;
+using jjj;
 
 [Serializable]
-public class awin3 : INeedEngine, dw.client.if3 {
+public class awin3 : INeedEngine, AppHost.client.if3 {
 	[NonSerialized]
 	private VsaEngine engine;
 
@@ -25,15 +26,18 @@ public class awin3 : INeedEngine, dw.client.if3 {
 			// Skips empty pieces, as from "a||b" or a trailing "|".
 			if (!Equality.JScriptEquals(c[e], "")) {
 				string msg = "`22new`tyedit`ph" + Convert.ToString(c[e], true);
-				object t = jjj.form3.wb2;
+				object t = form3.currentForm.wb2;
 				// Known types get a direct call; any other host gets "w" through late binding.
 				awin3 u = t as awin3;
 				if (u != null) {
 					u.w(msg);
 				} else {
 					form3 v = t as form3;
+					TabPanel p = t as TabPanel;
 					if (v != null) {
 						v.w(msg);
+					} else if (p != null) {
+						p.HandleCommand(msg);
 					} else {
 						LateBinding s = new LateBinding("w");
 						s.obj = Convert.ToObject(t, ((INeedEngine)this).GetEngine());

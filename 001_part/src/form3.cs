@@ -7,120 +7,31 @@ using System.Windows.Forms;
 using Microsoft.JScript;
 using Microsoft.JScript.Vsa;
 
-[Serializable]
-public class form3 : System.Windows.Forms.Form, INeedEngine
+namespace jjj {
+public partial class form3
 {
 	
-	public System.ComponentModel.IContainer components;
-	public object h = new Hashtable();
+	public object h { get { return variableCache; } set { variableCache = value; } }
 	public object splitter1;
 	public object splitter2;
 	public object button2;
 	public object wb1;
 	public object wb2;
-	public static object A = VsaEngine.CreateEngine().GetOriginalObjectConstructor().ConstructObject();
-	public object f1;
-	public object f2;
-	public object f3;
-	public static object fm3;
-	public static object ss;
-	[NonSerialized]
-	private VsaEngine k;
-	
-	public static string eval6(string n)
-	{
-		VsaEngine scriptEngine = VsaEngine.CreateEngine();
-		// This uses its own new engine, not the form's engine. Local n is slot 0 and t is slot 1;
-		// the script returns its result by assigning t.
-		Microsoft.JScript.StackFrame.PushStackFrameForStaticMethod(typeof(form3).TypeHandle, new JSLocalField[] { new JSLocalField("n", typeof(string).TypeHandle, 0), new JSLocalField("t", typeof(string).TypeHandle, 1) }, scriptEngine);
-		try
-		{
-			object[] locals = ((Microsoft.JScript.StackFrame)scriptEngine.ScriptObjectStackTop()).localVars;
-			locals[0] = n;
-			locals[1] = "";
-			Eval.JScriptEvaluate(n, scriptEngine);
-			// The locals are read from the stack top again after evaluation, and slot 1 holds the
-			// value the script left in t.
-			locals = ((Microsoft.JScript.StackFrame)scriptEngine.ScriptObjectStackTop()).localVars;
-			return str(locals[1]);
-		}
-		finally
-		{
-			scriptEngine.PopScriptObject();
-		}
-	}
+	public static object A { get { return globalScope; } set { globalScope = value; } }
+	public object f1 { get { return pendingOne; } set { pendingOne = value; } }
+	public object f2 { get { return pendingTwo; } set { pendingTwo = value; } }
+	public object f3 { get { return pendingThree; } set { pendingThree = value; } }
+	public static object fm3 { get { return currentForm; } set { currentForm = (form3)value; } }
+	public static object ss { get { return sessionState; } set { sessionState = value; } }
 	
 	public static void riMenu23(string g)
 	{
 		System.Windows.Forms.MessageBox.Show("asdf");
 	}
 	
-	/// <summary>
-	/// A is shared static script state. "path3" is the start-up folder cut just after the last
-	/// backslash before "\5sys". If that text is absent, LastIndexOf gives -1 and b becomes "".
-	/// </summary>
-	public form3()
-	{
-		components = new System.ComponentModel.Container();
-		setMember(A, "test", false);
-		string b = System.Windows.Forms.Application.StartupPath;
-		double c = b.LastIndexOf("\\5sys", StringComparison.Ordinal);
-		b = b.Substring(0, (int)c + 1);
-		setMember(A, "path3", b);
-		setMember(A, "thisid", "edit");
-		this.Name = "form3";
-		fm3 = this;
-		dw.client.sss.fm1 = this;
-		
-		string[] a = System.Environment.GetCommandLineArgs();
-		setMember(A, "Args", string.Join("|", a));
-		setMember(A, "path", str(getMember(A, "path3")) + str(getMember(A, "thisid")) + "\\");
-		
-		object t = str(getMember(A, "thisid")) + "\\5\\1.3js";
-		try
-		{
-			// b, c, a and t are exposed to the start-up script under the same names. c is the
-			// index found above.
-			evalInFrame(jd3(t), new string[] { "b", "c", "a", "t" }, new object[] { b, c, a, t }, false);
-		}
-		catch (Exception e)
-		{
-			// Start-up script errors are shown only while A.test is true. The constructor then
-			// returns early, so the FormClosing handler is never attached.
-			if (!Microsoft.JScript.Convert.ToBoolean(getMember(A, "test"), true))
-			{
-				return;
-			}
-			alert("432d " + str(errorMessage(e)) + "\n" + jd3(t));
-		}
-		
-		this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.thisclose);
-	}
-	
-	public virtual void alert(object  m)
-	{
-		System.Windows.Forms.MessageBox.Show(str(m));
-	}
-	
-	/// <summary>
-	/// Pending backups are written before the shared close hooks run and before the components are
-	/// disposed.
-	/// </summary>
-	public virtual void thisclose(object  sender, System.Windows.Forms.FormClosingEventArgs  e)
-	{
-		tempSaveAll();
-		
-		dw.client.sss.thisClose3();
-		jjj.tab5.closing();
-		if (components != null)
-		{
-			components.Dispose();
-		}
-	}
-	
 	public virtual string w(object  n)
 	{
-		return dw.client.interface3.w(str(n));
+		return AppHost.client.interface3.w(str(n));
 	}
 	
 	/// <summary>
@@ -131,9 +42,9 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 	{
 		ArrayObject c = Globals.ConstructArrayLiteral(new object[0]);
 		
-		double g = dw.client.fff.IntTime();
+		double g = AppHost.client.TextFileStore.IntTime();
 		
-		ArrayObject d = StringPrototype.split(jjj.tab5.tabs3, engine, "^", Microsoft.JScript.Missing.Value);
+		ArrayObject d = StringPrototype.split(jjj.TabPanel.tabs3, engine, "^", Microsoft.JScript.Missing.Value);
 		double i = 0;
 		
 		while (i < num(d.length))
@@ -155,8 +66,8 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 						
 						if (!Equality.JScriptEquals(n, ""))
 						{
-							string q = dw.client.pass.strhash(str(n));
-							object r = dw.client.fff.Gt3(str(m), "et");
+							string q = AppHost.client.FileResolver.strhash(str(n));
+							object r = AppHost.client.TextFileStore.Gt3(str(m), "et");
 							// A tab with no "et" field counts as time 0, so its first change is
 							// always old enough to back up.
 							if (Equality.JScriptEquals(r, ""))
@@ -174,7 +85,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 							// stamped with the current time and hash.
 							if (num(r) < g - 10 && !Equality.JScriptEquals(s, q))
 							{
-								jjj.tab5.tabs3 = dw.client.data.m("`22make^`ssid" + str(e) + "`et" + Microsoft.JScript.Convert.ToString(g) + "`h2" + q, jjj.tab5.tabs3);
+								jjj.TabPanel.tabs3 = AppHost.client.ClientData.m("`22make^`ssid" + str(e) + "`et" + Microsoft.JScript.Convert.ToString(g) + "`h2" + q, jjj.TabPanel.tabs3);
 								
 								tempSaveFile(e);
 							}
@@ -204,22 +115,14 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		if (t.Length < 3)
 		{
 			//看是否有状态文件
-			FileInfo f1 = new FileInfo(str(getMember(A, "path")) + "5b\\tempclose.txt");
+			FileInfo f1 = new FileInfo((str(getMember(A, "path")) + "5b\\tempclose.txt").Replace('\\', Path.DirectorySeparatorChar));
 			if (!f1.Exists || f1.Length < 10)
 			{
 				return;
 			}
 		}
 		
-		jjj.jj.WriteText("5b\\tempclose.txt", t);
-	}
-	
-	public virtual object eval3(string  n)
-	{
-		object t = System.DBNull.Value;
-		
-		object[] locals = evalInFrame(n, new string[] { "n", "t" }, new object[] { n, t }, false);
-		return locals[1];
+		jjj.ScriptBridge.WriteText("5b\\tempclose.txt", t);
 	}
 	
 	/// <summary>
@@ -250,75 +153,10 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		return callMember(a, "substring", 0, b);
 	}
 	
-	public virtual string eval5(string  n, object  m)
-	{
-		string t = "";
-		
-		object[] locals = evalInFrame(n, new string[] { "n", "m", "t" }, new object[] { n, m, t }, false);
-		
-		return str(locals[2]);
-	}
-	
-	/// <summary>
-	/// n is in seconds. The loop runs in 0.1 s steps of 100 ms and pumps messages around each sleep
-	/// so the UI stays responsive. Any n of 0 or less returns at once.
-	/// </summary>
-	public virtual void sleep(object  n)
-	{
-		double i=0;
-		while (i < num(n))
-		{
-			
-			System.Windows.Forms.Application.DoEvents();
-			
-			System.Threading.Thread.Sleep(100);
-			System.Windows.Forms.Application.DoEvents();
-
-			i += 0.1;
-		}
-	}
-	
 	
 	public virtual void ff(object  sender, System.EventArgs  e)
 	{
 		this.action3(getMember(sender, "Name"), "EventArgs", e, sender);
-	}
-	
-	/// <summary>
-	/// The handler is looked up as the script member A.&lt;obj&gt;&lt;s&gt;, with A.ff&lt;s&gt; as
-	/// the fallback. Text starting with "csjs " goes through csjs with "`re1" appended. Other text
-	/// is run with the same locals, and its errors are logged only when A.test is false.
-	/// </summary>
-	public virtual void action3(object obj, object s, object e, object sender)
-	{
-		string[] names = new string[] { "obj", "s", "e", "sender", "t" };
-		object t = System.DBNull.Value;
-		
-		// obj comes from the control's Name or Text and is joined into the script text.
-		object[] locals = evalInFrame("t=jjj.jj.v(form3.A." + str(obj) + str(s) + ",form3.A.ff" + str(s) + ")", names, new object[] { obj, s, e, sender, t }, true);
-		t = locals[4];
-		if (isNullValue(t))
-		{
-			return;
-		}
-		if (Equality.JScriptEquals(callMember(t, "substring", 0, 5), "csjs "))
-		{
-			evalInFrame(csjs(str(callMember(t, "substring", 5)) + "`re1"), names, locals, false);
-		}
-		else
-		{
-			try
-			{
-				evalInFrame(t, names, locals, false);
-			}
-			catch (Exception error)
-			{
-				if (!Microsoft.JScript.Convert.ToBoolean(getMember(A, "test"), true))
-				{
-					dw.client.sss.erlog("w432 " + str(errorMessage(error)));
-				}
-			}
-		}
 	}
 	
 	public virtual void ff2(object  sender, System.EventArgs  e)
@@ -364,8 +202,8 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 	public virtual object csjs(object  m)
 	{
 		object g = m;
-		object t2 = jjj.jj.csjs(m);
-		if (!Equality.JScriptEquals(jjj.jj.Gt3(m, "re"), ""))
+		object t2 = jjj.ScriptBridge.ResolvePath(m);
+		if (!Equality.JScriptEquals(jjj.ScriptBridge.ExtractDelimited(m, "re"), ""))
 		{
 			return t2;
 		}
@@ -386,24 +224,12 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 	
 	
 	
-	public virtual void openProgram(object  m, object  n)
-	{
-		if (isNullValue(n) || Equality.JScriptEquals(n, ""))
-		{
-			Process.Start(str(m));
-			
-		}
-		else
-		{
-			Process.Start(str(m), str(n));
-		}
-	}
 	
 	
 	public virtual string jd3(object  ph)
 	{
 		
-		return dw.client.pass.jdFile(str(ph));
+		return AppHost.client.FileResolver.jdFile(str(ph));
 	}
 	public virtual object E(object  m)
 	{
@@ -470,7 +296,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 				// tabCh is bumped, instead of reading the record.
 				if (num(getMember(tx, "length")) > 2)
 				{
-					jjj.tab5.tabs3 = dw.client.data.m("`22make`^`ssid" + str(i) + str(tx), jjj.tab5.tabs3);
+					jjj.TabPanel.tabs3 = AppHost.client.ClientData.m("`22make`^`ssid" + str(i) + str(tx), jjj.TabPanel.tabs3);
 					setMember(wb2, "tabCh", num(getMember(wb2, "tabCh")) + 1);
 					return Microsoft.JScript.Empty.Value;
 				}
@@ -485,7 +311,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		}
 		if (command == "open3.txt")
 		{
-			FileInfo f1 = new FileInfo(str(getMember(A, "path")) + "5b\\open3.txt");
+			FileInfo f1 = new FileInfo((str(getMember(A, "path")) + "5b\\open3.txt").Replace('\\', Path.DirectorySeparatorChar));
 			if (!f1.Exists)
 			{
 				return "";
@@ -494,7 +320,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 			{
 				return "";
 			}
-			a1 = jjj.jj.ReadText(f1.FullName);
+			a1 = jjj.ScriptBridge.ReadText(f1.FullName);
 			// open3.txt is read once and then deleted, so each request is handled only once. Files
 			// under 10 bytes are ignored.
 			f1.Delete();
@@ -535,11 +361,11 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		{
 			if (isNullValue(getMember(A, "mmm")))
 			{
-				setMember(A, "mmm", new dw.client.msg3());
+				setMember(A, "mmm", new AppHost.client.msg3());
 			}
 			else if (Microsoft.JScript.Convert.ToBoolean(getMember(getMember(A, "mmm"), "IsDisposed"), true))
 			{
-				setMember(A, "mmm", new dw.client.msg3());
+				setMember(A, "mmm", new AppHost.client.msg3());
 			}
 			
 			callW(getMember(A, "mmm"), Gt3(g, "08"));
@@ -568,8 +394,8 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		
 		if (command == "select")
 		{
-			object start = num(dw.client.data.Gt3(str(g), "ss"));
-			object end = num(dw.client.data.Gt3(str(g), "se"));
+			object start = num(AppHost.client.ClientData.Gt3(str(g), "ss"));
+			object end = num(AppHost.client.ClientData.Gt3(str(g), "se"));
 			if (GlobalObject.isNaN(start))
 			{
 				return "";
@@ -658,7 +484,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 			}
 			if (!Equality.JScriptEquals(a1, ""))
 			{
-				if (Equality.JScriptEquals(dw.client.pass.strhash(str(a2)), callMember(getMember(A, "edit3b"), "hs", o)))
+				if (Equality.JScriptEquals(AppHost.client.FileResolver.strhash(str(a2)), callMember(getMember(A, "edit3b"), "hs", o)))
 				{
 					callW(wb2, "close`id" + str(i));
 					return Microsoft.JScript.Empty.Value;
@@ -731,26 +557,20 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		{
 			if (Equality.JScriptEquals(callMember(a, "IndexOf", ":"), -1))
 			{
-				if (!Microsoft.JScript.Convert.ToBoolean(callMember(a, "StartsWith", "\\\\"), true))
+				if (!Microsoft.JScript.Convert.ToBoolean(callMember(a, "StartsWith", "\\\\"), true) && !str(a).StartsWith("/"))
 				{
-					a = dw.client.sss.path + str(a);
+					a = str(getMember(A, "path")) + str(a);
 				}
 			}
 		}
-		FileInfo n = new FileInfo(str(a));
+		FileInfo n = new FileInfo(str(a).Replace('\\', Path.DirectorySeparatorChar));
 		a = n.FullName;
 		
 		string extension = n.Extension.Length > 0 ? n.Extension.Substring(1) : "";
-		callW(wb2, "new`tyedit`et" + dw.client.fff.IntTime().ToString() + "`ph" + str(a) + "`ex" + extension);
+		callW(wb2, "new`tyedit`et" + AppHost.client.TextFileStore.IntTime().ToString() + "`ph" + str(a) + "`ex" + extension);
 		
 		return null;
 		
-	}
-	
-	public virtual object tRun(object  g, object  n, object  s)
-	{
-		
-		return jjj.jjthread.tRun(g, n, s);
 	}
 	
 	public virtual string fileCheck()
@@ -762,12 +582,12 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		try
 		{
 			object m = getMember(A, "fsw3");
-			FileInfo n = new FileInfo(str(getMember(A, "path")) + "5b/open3.txt");
+			FileInfo n = new FileInfo((str(getMember(A, "path")) + "5b/open3.txt").Replace('\\', Path.DirectorySeparatorChar));
 			if (!n.Directory.Exists)
 			{
 				n.Directory.Create();
 			}
-			setMember(m, "Path", str(getMember(A, "path")) + "5b/");
+			setMember(m, "Path", (str(getMember(A, "path")) + "5b/").Replace('\\', Path.DirectorySeparatorChar));
 			setMember(m, "Filter", "open3.txt");
 			setMember(m, "IncludeSubdirectories", false);
 			setMember(m, "NotifyFilter", System.IO.NotifyFilters.LastWrite);
@@ -804,7 +624,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 			return;
 		}
 		
-		string c = dw.client.data.m("`ssid" + str(i), str(getMember(wb2, "tabs")));
+		string c = AppHost.client.ClientData.m("`ssid" + str(i), jjj.TabPanel.tabs3);
 		string d = str(Gt3(c, "ph"));
 		System.DateTime m = System.DateTime.Now;
 		
@@ -818,7 +638,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		{
 			
 			d = str(getMember(A, "path")) + "5b\\tempfile\\" + "temp" + str(i) + "file";
-			g = "." + dw.client.fff.v(str(Gt3(c, "ex")), "txt");
+			g = "." + jjj.ScriptBridge.OrDefault(str(Gt3(c, "ex")), "txt");
 		}
 		else
 		{
@@ -826,6 +646,7 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 			g = e.Extension;
 			d = str(getMember(A, "path")) + "5b\\tempfile\\" + e.Name.Substring(0, e.Name.Length - g.Length);
 		}
+		d = d.Replace('\\', Path.DirectorySeparatorChar);
 		d = d + m.Year + mm(m.Month) + mm(m.Day) + mm(m.Hour) + mm(m.Minute);
 		e = new FileInfo(d + g);
 		if (e.Exists)
@@ -853,10 +674,10 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 			
 		}
 		
-		jjj.jj.WriteText(d + g, getMember(a, "Text"));
+		jjj.ScriptBridge.WriteText(d + g, getMember(a, "Text"));
 		
 		//超过1000个时移除7天前的
-		DirectoryInfo r = new DirectoryInfo(str(getMember(A, "path")) + "5b\\tempfile\\");
+		DirectoryInfo r = new DirectoryInfo((str(getMember(A, "path")) + "5b\\tempfile\\").Replace('\\', Path.DirectorySeparatorChar));
 		FileInfo[] s = r.GetFiles();
 		// Pruning runs only when the folder held 1000 or more files, counted before this write.
 		// Only files older than 7 days are deleted.
@@ -891,11 +712,6 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		return callMember(n, "ToString");
 	}
 	
-	private VsaEngine engine
-	{
-		get { return ((INeedEngine)this).GetEngine(); }
-	}
-	
 	private object getMember(object target, string name)
 	{
 		LateBinding binding = new LateBinding(name);
@@ -928,6 +744,11 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		if (window != null)
 		{
 			return window.w(str(command));
+		}
+		TabPanel panel = target as TabPanel;
+		if (panel != null)
+		{
+			return panel.HandleCommand(str(command));
 		}
 		return callMember(target, "w", command);
 	}
@@ -1004,18 +825,5 @@ public class form3 : System.Windows.Forms.Form, INeedEngine
 		return Microsoft.JScript.Convert.ToNumber(value);
 	}
 	
-	VsaEngine INeedEngine.GetEngine()
-	{
-		if (k == null)
-		{
-			k = VsaEngine.CreateEngine();
-		}
-		return k;
-	}
-	
-	void INeedEngine.SetEngine(VsaEngine engine)
-	{
-		k = engine;
-	}
-	
+}
 }

@@ -46,7 +46,7 @@ namespace Updater
             string fs3 = s;
             string[] fss;
             fss = fs3.Split('|');
-            if (!toDir.EndsWith("\\")) toDir += "\\";
+            if (!toDir.EndsWith(Path.DirectorySeparatorChar.ToString())) toDir += Path.DirectorySeparatorChar;
             string baseDir = Path.GetFullPath(toDir);
             int run3 = 0;
             while (true)
@@ -62,7 +62,7 @@ namespace Updater
                 bool tobin = true;
                 b2 = new Byte[n1];
                 ms.Read(b2, 0, n1);
-                string target = Path.GetFullPath(toDir + fss[run3]);
+                string target = Path.GetFullPath(toDir + fss[run3].Replace('\\', Path.DirectorySeparatorChar));
                 if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                 {
                     run3++;
@@ -119,7 +119,7 @@ namespace Updater
             if (n.StartsWith(@"\\"))
             {
             }
-            else if (n.IndexOf(":") == -1)
+            else if (n.IndexOf(":") == -1 && !n.StartsWith("/"))
             {
                 n = AppState.SysDirectory + n;
             }
@@ -269,7 +269,7 @@ namespace Updater
             else if (AppState.frameworkVer == 3)
             {
                 System.Diagnostics.Process.Start(
-                AppState.path3 + @"5sys\new3.exe");
+                (AppState.path3 + @"5sys\new3.exe").Replace('\\', Path.DirectorySeparatorChar));
             }
             else
             {
@@ -287,7 +287,7 @@ namespace Updater
             else if (AppState.frameworkVer == 3)
             {
                 System.Diagnostics.Process.Start(
-                    AppState.path3 + @"5sys\new3b.exe", "new");
+                    (AppState.path3 + @"5sys\new3b.exe").Replace('\\', Path.DirectorySeparatorChar), "new");
             }
             else
             {
@@ -451,7 +451,7 @@ namespace Updater
                 + "`11client`22update1"
                 + "`fv" + typ
                 + "`fa" + AppState.faid
-                + "`hs"+HashUtil.filehash(AppState.path3 + @"5sys\new"+typ + ".exe");
+                + "`hs"+HashUtil.filehash((AppState.path3 + @"5sys\new"+typ + ".exe").Replace('\\', Path.DirectorySeparatorChar));
             string ultext = WebHelper.httpget(url1, null);
             g1 = ultext;
             string urltext3 = "";
@@ -544,7 +544,7 @@ namespace Updater
 
                     }
 
-                    string s2 = HashUtil.filehash(AppState.path3 + f3);
+                    string s2 = HashUtil.filehash((AppState.path3 + f3).Replace('\\', Path.DirectorySeparatorChar));
                     if (s2 != TableDatabase.GetTagValue(aa[run3],"hs"))
                     {
                         b1 = b1 + "|" + b2;
@@ -599,7 +599,7 @@ namespace Updater
         private static void success(byte[] p)
         {
             AppState.progress1 = 900;
-            FileInfo fi = new FileInfo(AppState.SysDirectory + "5b\\"+ AppState.faid+".zip");
+            FileInfo fi = new FileInfo((AppState.SysDirectory + "5b\\"+ AppState.faid+".zip").Replace('\\', Path.DirectorySeparatorChar));
             if (fi.Exists) fi.Delete();
             FileStream fs = new FileStream(fi.FullName, FileMode.CreateNew);
             fs.Write(p, 0, p.Length);
@@ -622,9 +622,9 @@ namespace Updater
         {
             try
             {
-                FileHelper.dpFile(AppState.SysDirectory + "5b\\" + AppState.faid + ".zip", AppState.path3);
+                FileHelper.dpFile((AppState.SysDirectory + "5b\\" + AppState.faid + ".zip").Replace('\\', Path.DirectorySeparatorChar), AppState.path3);
                 System.Threading.Thread.Sleep(11);
-                FileInfo fi = new FileInfo(AppState.SysDirectory + "5b\\" + AppState.faid + ".zip");
+                FileInfo fi = new FileInfo((AppState.SysDirectory + "5b\\" + AppState.faid + ".zip").Replace('\\', Path.DirectorySeparatorChar));
                 if (fi.Exists) fi.Delete();
             }
             catch (Exception ex)
@@ -759,7 +759,7 @@ namespace Updater
         /// <summary>
         /// 服务器地址
         /// </summary>
-        public static string webaddress;
+        public static string webaddress = "";
         public static string text;
         private static string fn3;
         private static string path3b = null;
@@ -801,8 +801,8 @@ namespace Updater
         {
             DirectoryInfo di = new DirectoryInfo(thispath);
             path3b = di.Parent.FullName;
-            if (!path3b.EndsWith("\\")) path3b += "\\";
-            pathb = path3b + "5sys\\";
+            if (!path3b.EndsWith(Path.DirectorySeparatorChar.ToString())) path3b += Path.DirectorySeparatorChar;
+            pathb = path3b + "5sys" + Path.DirectorySeparatorChar;
         }
 
         public static string info3 = "";
@@ -823,7 +823,7 @@ namespace Updater
         public static int frameworkVer {
             get {
              if (netVer != 0) return netVer; 
-                string p=thispath;
+                string p=thispath.Replace(Path.DirectorySeparatorChar, '\\');
                 int i = p.LastIndexOf(@"\");
                 string j = p.Substring(i).ToLower();
                 if (j == @"\5framework") {
@@ -857,6 +857,7 @@ namespace Updater
             }
         internal static void erlog(string p)
         {
+            FileHelper.WriteText(FileHelper.ReadText(@"5b\erlog.txt") + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + p + "\r\n", @"5b\erlog.txt");
         }
         internal static void Log(string ss)
         {

@@ -316,7 +316,7 @@ namespace jjj
 
 		public static object ReadText(object fn)
 		{
-			if (!LooseEquals(Call(fn, "substr", 0, 2), "\\\\") && LooseEquals(Call(fn, "indexOf", ":"), -1))
+			if (!LooseEquals(Call(fn, "substr", 0, 2), "\\\\") && LooseEquals(Call(fn, "indexOf", ":"), -1) && !ToStr(fn).StartsWith("/"))
 			{
 				fn = Add(GetMember(form3.globalScope, "path"), fn);
 			}
@@ -325,6 +325,8 @@ namespace jjj
 			{
 				fn = Call(fn, "replace", "/", "\\");
 			}
+
+			fn = ToStr(fn).Replace('\\', Path.DirectorySeparatorChar);
 
 			if (!File.Exists(ToStr(fn)))
 			{
@@ -352,7 +354,7 @@ namespace jjj
 
 		public static void WriteText(object fn, object text3)
 		{
-			if (!LooseEquals(Call(fn, "substr", 0, 2), "\\\\") && LooseEquals(Call(fn, "indexOf", ":"), -1))
+			if (!LooseEquals(Call(fn, "substr", 0, 2), "\\\\") && LooseEquals(Call(fn, "indexOf", ":"), -1) && !ToStr(fn).StartsWith("/"))
 			{
 				fn = Add(GetMember(form3.globalScope, "path"), fn);
 			}
@@ -361,6 +363,8 @@ namespace jjj
 			{
 				fn = Call(fn, "replace", "/", "\\");
 			}
+
+			fn = ToStr(fn).Replace('\\', Path.DirectorySeparatorChar);
 
 			var fileInfo = new FileInfo(ToStr(fn));
 			if (!fileInfo.Directory.Exists)

@@ -174,7 +174,7 @@ namespace jjj
 			case "eval":
 				try
 				{
-					return Microsoft.JScript.Eval.JScriptEvaluate(g, null, Engine);
+					return Microsoft.JScript.Eval.JScriptEvaluate(a == "" ? a : a.Substring(1), null, Engine);
 				}
 				catch (Exception o)
 				{

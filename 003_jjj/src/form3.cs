@@ -12,7 +12,7 @@ namespace jjj {
 	/// globalScope.
 	/// </summary>
 	[Serializable]
-	public class form3 : System.Windows.Forms.Form, Microsoft.JScript.INeedEngine {
+	public partial class form3 : System.Windows.Forms.Form, Microsoft.JScript.INeedEngine {
 
 		public System.ComponentModel.IContainer components;
 		public object engineFlag;
@@ -121,13 +121,13 @@ namespace jjj {
 				scriptPath = frame.localVars[5];
 				error = frame.localVars[6];
 				result = frame.localVars[7];
-				exePath = StringPrototype.toLowerCase(firstArgument);
+				exePath = firstArgument;
 				// framework records the launch mode: 4 for a path under \net4\, 2 when hosted by
 				// vm.exe, and otherwise it is left unset here.
-				if (StringPrototype.indexOf(exePath, "\\net4\\", double.NaN) != -1) {
+				if (StringPrototype.indexOf(StringPrototype.toLowerCase(exePath), "\\net4\\", double.NaN) != -1) {
 					frameworkBinding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 					frameworkBinding.SetValue(4);
-				} else if (exePath.EndsWith("5framework\\vm.exe")) {
+				} else if (exePath.ToLower().EndsWith("5framework\\vm.exe")) {
 					frame.localVars[0] = args;
 					frame.localVars[1] = exePath;
 					frame.localVars[2] = index;
@@ -145,23 +145,24 @@ namespace jjj {
 					scriptPath = frame.localVars[5];
 					error = frame.localVars[6];
 					result = frame.localVars[7];
-					exePath = StringPrototype.toLowerCase(secondArgument);
+					exePath = secondArgument;
 					vmFrameworkBinding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 					vmFrameworkBinding.SetValue(2);
 				}
 
 				this.Name = "form3";
-				index = StringPrototype.lastIndexOf(exePath, "\\", double.NaN);
+				string checkPath = StringPrototype.toLowerCase(exePath).Replace('/', '\\');
+				index = StringPrototype.lastIndexOf(checkPath, "\\", double.NaN);
 				// Takes the file name without a four-character extension. For example,
 				// "c:\app\5sys\foo.exe" has length 19 and its last backslash at 11, so
 				// substring(12, 15) gives "foo".
-				exeName = StringPrototype.substring(exePath, index + 1, (double)exePath.Length - 4);
+				exeName = StringPrototype.substring(checkPath, index + 1, (double)exePath.Length - 4);
 				// path3 ends at the backslash just before the first "\5sys\", which makes it the
 				// install root. Without that folder it falls back to the exe's own folder. For
 				// example, "c:\app\5sys\foo.exe" gives "c:\app\".
-				index = StringPrototype.indexOf(exePath, "\\5sys\\", double.NaN);
+				index = StringPrototype.indexOf(checkPath, "\\5sys\\", double.NaN);
 				if (index == -1) {
-					index = StringPrototype.lastIndexOf(exePath, "\\", double.NaN);
+					index = StringPrototype.lastIndexOf(checkPath, "\\", double.NaN);
 				}
 				path3Binding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 				path3Binding.SetValue(StringPrototype.substring(exePath, 0, index + 1));
@@ -460,6 +461,7 @@ namespace jjj {
 		/// or DBNull components is skipped.
 		/// </summary>
 		public virtual void thisclose(object sender, System.Windows.Forms.FormClosingEventArgs e) {
+			tempSaveAll();
 			global::AppHost.client.AppSettings.thisClose3();
 			TabPanel.closing();
 			if ((Microsoft.JScript.Equality.JScriptEquals(this.components, System.DBNull.Value)) == false) {
