@@ -71,7 +71,7 @@ public class ClientLibraryTests
 		Assert.Equal("before", text.Text);
 		text.Text = "after";
 		TabPanel.closing();
-		Assert.Equal("after", TextFileStore.ReadText("5b\\note.txt"));
+		Assert.Equal("after", File.ReadAllText(root + "5sys/5b/note.txt"));
 	}
 
 	[Fact]
@@ -107,13 +107,12 @@ public class ClientLibraryTests
 		Assert.Equal("^`idB`urU", ClientData.m("`22save`ssidA^", t));
 		Assert.Equal("^`idA`new^`idB`urU", ClientData.m("`22save`ssidA^`idA`new", t));
 
-		TextFileStore.WriteText("", "db\\clienttest\\ver.txt");
 		ClientData.w("`22trmake`dbclienttest`tbver^`ss@i=9`@i9`nw2`vr3");
 		ClientData.w("`22trmake`dbclienttest`tbver^`ss@i=8`@i8`vr1");
 		ClientData.w("`22trmake`dbclienttest`tbver^`ss@i=9`@i9`vr4");
 		ClientData.w("`22dbsave`^");
 		// Kept in the table's file, so a new start reads the same rows.
-		Assert.Equal("`nw2`@i9`vr4^`@i8`vr1", TextFileStore.ReadText("db\\clienttest\\ver.txt"));
+		Assert.Equal("`nw2`@i9`vr4^`@i8`vr1", File.ReadAllText(root + "5sys/db/clienttest/ver.txt"));
 		Assert.Equal("`nw2`@i9`vr4", ClientData.w("`22tr`dbclienttest`tbver`ss@i=9"));
 		Assert.Equal("", ClientData.w("`22tr`dbclienttest`tbver`ss@i=7"));
 	}
@@ -160,11 +159,10 @@ public class ClientLibraryTests
 	[Fact]
 	public void FailingHandlerIsLogged()
 	{
-		string name = "bad" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		TestApp.Set(name + "EventArgs", name + "();");
-		form.action3(name, "EventArgs", EventArgs.Empty, form);
-		Assert.Contains("w432 ", TextFileStore.ReadText("5b\\erlog.txt"));
-		Assert.Contains(name, TextFileStore.ReadText("5b\\erlog.txt"));
+		TestApp.Set("badEventArgs", "nosuch();");
+		form.action3("bad", "EventArgs", EventArgs.Empty, form);
+		Assert.Contains("w432 ", File.ReadAllText(root + "5sys/5b/erlog.txt"));
+		Assert.Contains("nosuch", File.ReadAllText(root + "5sys/5b/erlog.txt"));
 	}
 
 	[Fact]

@@ -14,7 +14,7 @@ public class StartTests
 	static string Install(string id)
 	{
 		string root = Path.GetTempPath() + "Start" + Guid.NewGuid().ToString("N").Substring(0, 8) + "/";
-		string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../5sys"));
+		string built = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(StartTests).Assembly.Location), "../../../../5sys"));
 		Directory.CreateDirectory(root + "5sys/5b");
 		foreach (string file in Directory.GetFiles(built))
 		{

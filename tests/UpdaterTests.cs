@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class UpdaterTests : IDisposable
 {
-	static readonly string repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../"));
+	static readonly string repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(UpdaterTests).Assembly.Location), "../../../../"));
 	readonly string root = Path.GetTempPath() + "UpdTest" + Guid.NewGuid().ToString("N").Substring(0, 8) + "/";
 	readonly string inst, release, option;
 	readonly List<Process> started = new List<Process>();

@@ -25,24 +25,30 @@ namespace Updater
         }
 
         /// <summary>
+        /// Cuts command before its first "^" and gives what follows it ("" without one).
+        /// </summary>
+        protected static string CutTail(ref string command)
+        {
+            int c = command.IndexOf('^');
+            if (c == -1) return "";
+            string tail = command.Substring(c + 1);
+            command = command.Substring(0, c);
+            return tail;
+        }
+
+        /// <summary>
         /// "`22tr`db&lt;db&gt;`tb&lt;table&gt;`ss&lt;field&gt;=&lt;value&gt;" gives the matching rows joined by "^";
         /// "`22trmake`db..`tb..^`ss&lt;field&gt;=&lt;value&gt;`&lt;fields&gt;" sets the fields in that row, or adds
         /// a row of them, and gives the row; "`22dbsave`^" has nothing to write.
         /// </summary>
         public static string ExecuteRequest(string command)
         {
-            string tail = "";
-            int c = command.IndexOf('^');
-            if (c != -1)
-            {
-                tail = command.Substring(c + 1);
-                command = command.Substring(0, c);
-            }
+            string tail = CutTail(ref command);
             string verb = GetTagValue(command, "22");
             if (verb == "dbsave") return "";
             string file = "db\\" + GetTagValue(command, "db") + "\\" + GetTagValue(command, "tb") + ".txt";
             string ss = GetTagValue(verb == "trmake" ? tail : command, "ss");
-            c = ss.IndexOf('=');
+            int c = ss.IndexOf('=');
             string field = ss.Substring(0, c);
             string value = ss.Substring(c + 1);
             List<string> rows = new List<string>(FileHelper.ReadText(file).Split('^'));

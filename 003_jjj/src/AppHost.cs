@@ -125,13 +125,7 @@ namespace AppHost.client
 		/// </summary>
 		public static string m(string command, string table)
 		{
-			string tail = "";
-			int c = command.IndexOf('^');
-			if (c != -1)
-			{
-				tail = command.Substring(c + 1);
-				command = command.Substring(0, c);
-			}
+			string tail = CutTail(ref command);
 			string ss = Gt3(command, "ss");
 			switch (Gt3(command, "22"))
 			{
@@ -209,7 +203,7 @@ namespace AppHost.client
 		public object documentTitle;
 		public object newWindow;
 		public object tx4;
-		public object txph;
+		public object txph = "";
 		public object wb4;
 		public object state3;
 
@@ -221,7 +215,7 @@ namespace AppHost.client
 
 		private void titleChanged(object sender, EventArgs e)
 		{
-			if (false) callValue(documentTitle, "`@i" + ClientData.Gt3(g, "id") + "`01" + DocumentTitle);
+			callValue(documentTitle, "`@i" + ClientData.Gt3(g, "id") + "`01" + DocumentTitle);
 		}
 
 		/// <summary>

@@ -276,7 +276,7 @@ namespace Microsoft.JScript
 			{
 				if (shippedLoaded) return;
 				shippedLoaded = true;
-				foreach (string file in System.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+				foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(typeof(Js).Assembly.Location), "*.dll"))
 				{
 					try
 					{
@@ -295,7 +295,7 @@ namespace Microsoft.JScript
 			{
 				try
 				{
-					return a.IsDynamic ? new Type[0] : a.GetExportedTypes().Where(t => !t.IsNested).ToArray();
+					return a.IsDynamic ? new Type[0] : a.GetTypes().Where(t => t.IsPublic).ToArray();
 				}
 				catch (Exception)
 				{
@@ -310,7 +310,8 @@ namespace Microsoft.JScript
 		internal static Jint.Engine NewEngine(Type type)
 		{
 			LoadShipped();
-			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+			// Assemblies whose types do not all load (tools of a test host) are left out.
+			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => Types(a).Length > 0).ToArray();
 			var engine = new Jint.Engine(o =>
 			{
 				o.AllowClr(assemblies).CatchClrExceptions();

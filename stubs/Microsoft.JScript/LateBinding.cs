@@ -316,7 +316,8 @@ namespace Microsoft.JScript
 			if (type.IsInstanceOfType(value)) return 3;
 			if (typeof(Delegate).IsAssignableFrom(type)) return value is ScriptFunction || value is Delegate || value is ObjectInstance ? 2 : 0;
 			bool primitive = value is string || value is bool || Convert.IsNumber(value);
-			if (type.IsEnum || Convert.IsNumber(Activator.CreateInstance(type.IsValueType ? type : typeof(object)) ?? new object()))
+			TypeCode code = Type.GetTypeCode(Nullable.GetUnderlyingType(type) ?? type);
+			if (type.IsEnum || (code >= TypeCode.SByte && code <= TypeCode.Decimal))
 			{
 				return Convert.IsNumber(value) || value is Enum ? 2 : primitive ? 1 : 0;
 			}

@@ -2,7 +2,6 @@
 // operators and the string and array helpers that the project's files call; script text is
 // evaluated by Jint (see Engine.cs). undefined is CLR null, null is DBNull.Value, numbers are doubles.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -72,7 +71,7 @@ namespace Microsoft.JScript
 			if (value is Enum) return value.ToString();
 			if (IsNumber(value)) return ToString(System.Convert.ToDouble(value, CultureInfo.InvariantCulture));
 			if (value is JsValue j) return TypeConverter.ToString(j);
-			if (value is ArrayObject) return ArrayPrototype.join(value, ",");
+			if (value is ArrayObject || value is Array) return ArrayPrototype.join(value, ",");
 			return value.ToString();
 		}
 
