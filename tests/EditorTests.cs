@@ -116,4 +116,32 @@ public class EditorTests
 		form.ff(new Button { Name = "cj" }, EventArgs.Empty);
 		Assert.Equal("section cj", TestApp.Get("hit"));
 	}
+
+	[Fact]
+	public void WindowHooksMarkActivationAndBackUpBeforeClosing()
+	{
+		form.Activated3fun(form, EventArgs.Empty);
+		Assert.Equal(1.0, TestApp.Get("form3activate"));
+		form.Deactivate3fun(form, EventArgs.Empty);
+		Assert.Equal(0.0, TestApp.Get("form3activate"));
+		TestApp.Set("form3FormClosingEventArgs", "form3.globalScope.closed = jjj.TabPanel.tabs3.length > 0;");
+		form.E("open`pha.txt");
+		Current().Text = "closing text";
+		form.Show();
+		form.Close();
+		Assert.Equal(true, TestApp.Get("closed"));
+		Assert.EndsWith("|t12|closing text", File.ReadAllText(root + "app1/5b/tempclose.txt"));
+	}
+
+	[Fact]
+	public void TextFilesGoToTheAppFolderOrThe5sysFolder()
+	{
+		jjj.ScriptBridge.WriteText("5b\\x.txt", "in the app");
+		Assert.Equal("in the app", File.ReadAllText(root + "app1/5b/x.txt"));
+		Assert.Equal("in the app", jjj.ScriptBridge.ReadText(root + "app1\\5b\\x.txt"));
+		Assert.Equal("", jjj.ScriptBridge.ReadText("5b\\none.txt"));
+		AppHost.client.TextFileStore.WriteText("in 5sys", "5b\\y.txt");
+		Assert.Equal("in 5sys", File.ReadAllText(root + "5sys/5b/y.txt"));
+		Assert.Equal("in 5sys", AppHost.client.TextFileStore.ReadText(root + "5sys/5b/y.txt"));
+	}
 }
