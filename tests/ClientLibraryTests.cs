@@ -53,6 +53,7 @@ public class ClientLibraryTests
 		panel.HandleCommand("close`idw1");
 		Assert.Equal("^`22new`idw2`urhttp://x.example/b", TabPanel.tabs3);
 		Assert.Equal("w2", panel.HandleCommand("id"));
+		Assert.Equal(3.0, panel.HandleCommand("eval^1 + 2"));
 
 		// The page's title change hands "`@iw2`01<title>" to the panel; here the title is "".
 		panel.web5_DocumentTitleChanged3("`@iw2`01Title");
