@@ -160,8 +160,6 @@ namespace Microsoft.JScript
 
 	public sealed class Eval
 	{
-		private static readonly Regex Identifier = new Regex(@"^[A-Za-z_$][A-Za-z0-9_$]*$");
-
 		public static object JScriptEvaluate(object source, VsaEngine engine)
 		{
 			return JScriptEvaluate(source, null, engine);
@@ -180,7 +178,7 @@ namespace Microsoft.JScript
 			Jint.Engine jint = engine.Jint;
 			ObjectInstance global = jint.Global;
 			var frame = engine.ScriptObjectStackTop() as StackFrame;
-			var fields = frame == null ? new JSLocalField[0] : frame.fields.Where(f => Identifier.IsMatch(f.name)).ToArray();
+			var fields = frame == null ? new JSLocalField[0] : frame.fields.Where(f => Js.Identifier.IsMatch(f.name)).ToArray();
 			var given = new JsValue[fields.Length];
 			var saved = new JsValue[fields.Length];
 			for (int i = 0; i < fields.Length; i++)
@@ -252,8 +250,8 @@ namespace Microsoft.JScript
 	internal static class Js
 	{
 		private static readonly object Gate = new object();
-		private static readonly ConcurrentDictionary<Assembly, Type[]> Exported = new ConcurrentDictionary<Assembly, Type[]>();
-		private static readonly Regex Identifier = new Regex(@"^[A-Za-z_$][A-Za-z0-9_$]*$");
+		private static readonly ConcurrentDictionary<Assembly, ILookup<string, Type>> Exported = new ConcurrentDictionary<Assembly, ILookup<string, Type>>();
+		internal static readonly Regex Identifier = new Regex(@"^[A-Za-z_$][A-Za-z0-9_$]*$");
 		private static Jint.Engine home;
 
 		// The engine that owns the script objects made from C# (ConstructObject).
@@ -289,17 +287,19 @@ namespace Microsoft.JScript
 			}
 		}
 
-		private static Type[] Types(Assembly assembly)
+		// The public top-level types of an assembly by namespace ("" for none), worked out once; none
+		// where its types do not all load.
+		private static ILookup<string, Type> Types(Assembly assembly)
 		{
 			return Exported.GetOrAdd(assembly, a =>
 			{
 				try
 				{
-					return a.IsDynamic ? new Type[0] : a.GetTypes().Where(t => t.IsPublic).ToArray();
+					return (a.IsDynamic ? new Type[0] : a.GetTypes().Where(t => t.IsPublic)).ToLookup(t => t.Namespace ?? "");
 				}
 				catch (Exception)
 				{
-					return new Type[0];
+					return new Type[0].ToLookup(t => "");
 				}
 			});
 		}
@@ -311,7 +311,7 @@ namespace Microsoft.JScript
 		{
 			LoadShipped();
 			// Assemblies whose types do not all load (tools of a test host) are left out.
-			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => Types(a).Length > 0).ToArray();
+			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => Types(a).Count > 0).ToArray();
 			var engine = new Jint.Engine(o =>
 			{
 				o.AllowClr(assemblies).CatchClrExceptions();
@@ -319,16 +319,16 @@ namespace Microsoft.JScript
 				o.Interop.ObjectConverters.Add(new ViewConverter());
 			});
 			ObjectInstance global = engine.Global;
-			string ns = type == null ? null : type.Namespace;
+			string ns = type == null || type.Namespace == null ? "" : type.Namespace;
 			var roots = new HashSet<string>();
 			foreach (Assembly assembly in assemblies)
 			{
-				foreach (Type t in Types(assembly))
+				foreach (IGrouping<string, Type> space in Types(assembly))
 				{
-					if (t.Namespace != null)
+					if (space.Key != "")
 					{
-						int dot = t.Namespace.IndexOf('.');
-						roots.Add(dot < 0 ? t.Namespace : t.Namespace.Substring(0, dot));
+						int dot = space.Key.IndexOf('.');
+						roots.Add(dot < 0 ? space.Key : space.Key.Substring(0, dot));
 					}
 				}
 			}
@@ -343,14 +343,14 @@ namespace Microsoft.JScript
 
 			foreach (Assembly assembly in assemblies)
 			{
-				if (ns == null && assembly.GlobalAssemblyCache)
+				if (ns == "" && assembly.GlobalAssemblyCache)
 				{
 					continue;
 				}
 
-				foreach (Type t in Types(assembly))
+				foreach (Type t in Types(assembly)[ns])
 				{
-					if (t.Namespace == ns && Identifier.IsMatch(t.Name) && !global.HasProperty(t.Name))
+					if (Identifier.IsMatch(t.Name) && !global.HasProperty(t.Name))
 					{
 						engine.SetValue(t.Name, TypeReference.CreateTypeReference(engine, t));
 					}
