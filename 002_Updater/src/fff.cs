@@ -62,7 +62,7 @@ namespace Updater
                 bool tobin = true;
                 b2 = new Byte[n1];
                 ms.Read(b2, 0, n1);
-                string target = Path.GetFullPath(toDir + fss[run3].Replace('\\', Path.DirectorySeparatorChar));
+                string target = Path.GetFullPath(filepath(toDir + fss[run3]));
                 if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                 {
                     run3++;
@@ -269,7 +269,7 @@ namespace Updater
             else if (AppState.frameworkVer == 3)
             {
                 System.Diagnostics.Process.Start(
-                (AppState.path3 + @"5sys\new3.exe").Replace('\\', Path.DirectorySeparatorChar));
+                filepath(AppState.path3 + @"5sys\new3.exe"));
             }
             else
             {
@@ -287,7 +287,7 @@ namespace Updater
             else if (AppState.frameworkVer == 3)
             {
                 System.Diagnostics.Process.Start(
-                    (AppState.path3 + @"5sys\new3b.exe").Replace('\\', Path.DirectorySeparatorChar), "new");
+                    filepath(AppState.path3 + @"5sys\new3b.exe"), "new");
             }
             else
             {
@@ -451,7 +451,7 @@ namespace Updater
                 + "`11client`22update1"
                 + "`fv" + typ
                 + "`fa" + AppState.faid
-                + "`hs"+HashUtil.filehash((AppState.path3 + @"5sys\new"+typ + ".exe").Replace('\\', Path.DirectorySeparatorChar));
+                + "`hs"+HashUtil.filehash(FileHelper.filepath(AppState.path3 + @"5sys\new"+typ + ".exe"));
             string ultext = WebHelper.httpget(url1, null);
             g1 = ultext;
             string urltext3 = "";
@@ -544,7 +544,7 @@ namespace Updater
 
                     }
 
-                    string s2 = HashUtil.filehash((AppState.path3 + f3).Replace('\\', Path.DirectorySeparatorChar));
+                    string s2 = HashUtil.filehash(FileHelper.filepath(AppState.path3 + f3));
                     if (s2 != TableDatabase.GetTagValue(aa[run3],"hs"))
                     {
                         b1 = b1 + "|" + b2;
@@ -599,7 +599,7 @@ namespace Updater
         private static void success(byte[] p)
         {
             AppState.progress1 = 900;
-            FileInfo fi = new FileInfo((AppState.SysDirectory + "5b\\"+ AppState.faid+".zip").Replace('\\', Path.DirectorySeparatorChar));
+            FileInfo fi = new FileInfo(FileHelper.filepath("5b\\"+ AppState.faid+".zip"));
             if (fi.Exists) fi.Delete();
             FileStream fs = new FileStream(fi.FullName, FileMode.CreateNew);
             fs.Write(p, 0, p.Length);
@@ -622,9 +622,9 @@ namespace Updater
         {
             try
             {
-                FileHelper.dpFile((AppState.SysDirectory + "5b\\" + AppState.faid + ".zip").Replace('\\', Path.DirectorySeparatorChar), AppState.path3);
+                FileHelper.dpFile(FileHelper.filepath("5b\\" + AppState.faid + ".zip"), AppState.path3);
                 System.Threading.Thread.Sleep(11);
-                FileInfo fi = new FileInfo((AppState.SysDirectory + "5b\\" + AppState.faid + ".zip").Replace('\\', Path.DirectorySeparatorChar));
+                FileInfo fi = new FileInfo(FileHelper.filepath("5b\\" + AppState.faid + ".zip"));
                 if (fi.Exists) fi.Delete();
             }
             catch (Exception ex)
