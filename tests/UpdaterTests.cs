@@ -21,9 +21,9 @@ public class UpdaterTests : IDisposable
 
 	public UpdaterTests()
 	{
-		inst = root + "Install/";
+		inst = root + "newt.v2/Install/";
 		release = root + "Release/";
-		Directory.CreateDirectory(inst + "5sys/5b");
+		Directory.CreateDirectory(inst + "5sys");
 		Directory.CreateDirectory(release);
 		foreach (string f in Directory.GetFiles(repo + "5sys"))
 			if (f.EndsWith(".dll") || f.EndsWith("new3.exe") || f.EndsWith("new3.exe.config"))

@@ -600,7 +600,7 @@ namespace Updater
         {
             AppState.progress1 = 900;
             FileInfo fi = new FileInfo(FileHelper.filepath("5b\\"+ AppState.faid+".zip"));
-            if (fi.Exists) fi.Delete();
+            if (fi.Exists) fi.Delete(); else if (!fi.Directory.Exists) fi.Directory.Create();
             FileStream fs = new FileStream(fi.FullName, FileMode.CreateNew);
             fs.Write(p, 0, p.Length);
             fs.Close();
@@ -845,12 +845,12 @@ namespace Updater
         public static string ExeVersionTag {
             get {
                 if (fn3 != null) return fn3;
-                string p=thispath.ToLower();
+                string p=Path.GetFileName(System.Windows.Forms.Application.ExecutablePath).ToLower();
                 int l=p.LastIndexOf(".");
                 if (l == -1) { fn3 = "3"; return fn3; }
                 p = p.Substring(0, l);
                 l = p.LastIndexOf(@"new");
-                if (l != -1) p = p.Substring(l + 3);
+                if (l != -1 && l + 3 < p.Length) fn3 = p.Substring(l + 3);
                 else fn3="3";
                 return fn3;
             }
