@@ -36,13 +36,19 @@ public class ClientLibraryTests
 		root = TestApp.Install();
 	}
 
-	[Fact]
-	public void TabsOpenGoCloseRestoreAndSaveTheirTextAreas()
+	TabPanel NewPanel()
 	{
 		TabPanel.tabs3 = "";
 		TabPanel.TabWindows.Clear();
 		TabPanel panel = new TabPanel();
 		form.Controls.Add(panel);
+		return panel;
+	}
+
+	[Fact]
+	public void TabsOpenGoCloseRestoreAndSaveTheirTextAreas()
+	{
+		TabPanel panel = NewPanel();
 		panel.HandleCommand("new`idw1`urhttp://x.example/a");
 		panel.HandleCommand("new`idw2`urhttp://x.example/b");
 		WebPage page = (WebPage)panel.HandleCommand("this");
@@ -73,6 +79,34 @@ public class ClientLibraryTests
 		text.Text = "after";
 		TabPanel.closing();
 		Assert.Equal("after", File.ReadAllText(root + "5sys/5b/note.txt"));
+	}
+
+	[Fact]
+	public void GoWithNoIdOnAnEditTabDoesNothing()
+	{
+		TabPanel panel = NewPanel();
+		form.eval3(EditorTests.Edit3b);
+		panel.HandleCommand("new`tyedit");
+		object id = panel.HandleCommand("id");
+		panel.HandleCommand("go`urhttp://x.example/a");
+		Assert.Equal(id, panel.HandleCommand("id"));
+		Assert.IsType<ICSharpCode.TextEditor.TextEditorControl>(TabPanel.TabWindows[id]);
+	}
+
+	[Fact]
+	public void ABackgroundTabStaysHiddenUntilFronted()
+	{
+		TabPanel panel = NewPanel();
+		form.Show();
+		panel.HandleCommand("new`idw1`urhttp://x.example/a");
+		panel.HandleCommand("new`idw8`back`urhttp://x.example/b");
+		Assert.Equal("w1", panel.HandleCommand("id"));
+		Assert.True(((Control)TabPanel.TabWindows["w1"]).Visible);
+		Assert.False(((Control)TabPanel.TabWindows["w8"]).Visible);
+		panel.HandleCommand("go`idw8");
+		Assert.True(((Control)TabPanel.TabWindows["w8"]).Visible);
+		Assert.False(((Control)TabPanel.TabWindows["w1"]).Visible);
+		form.Close();
 	}
 
 	[Fact]

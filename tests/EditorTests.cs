@@ -9,7 +9,7 @@ using Xunit;
 /// </summary>
 public class EditorTests
 {
-	const string Edit3b = @"form3.globalScope.edit3b = {
+	internal const string Edit3b = @"form3.globalScope.edit3b = {
 		te: function (g) { var c = new ICSharpCode.TextEditor.TextEditorControl(); c.Tag = jjj.ScriptBridge.ExtractDelimited(g, 'ph'); return c; },
 		read3: function (o) { o.Text = jjj.ScriptBridge.ReadText(o.Tag); },
 		hs: function (o) { return AppHost.client.FileResolver.strhash(jjj.ScriptBridge.ReadText(o.Tag)); },

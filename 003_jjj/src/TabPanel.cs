@@ -265,7 +265,7 @@ namespace jjj
 			}
 			else
 			{
-				object tab6 = ScriptBridge.ExtractDelimited(tab4, "ty");
+				object tab6 = ScriptBridge.ExtractDelimited(ClientData.m("`ssid" + Microsoft.JScript.Convert.ToString(tabId, true), tabs3), "ty");
 				if (Microsoft.JScript.Equality.JScriptEquals(tab6, "edit"))
 				{
 					return;
@@ -353,6 +353,7 @@ namespace jjj
 			}
 			if (string.Equals(TextFileStore.Gt3(Microsoft.JScript.Convert.ToString(g, true), "ba"), "ck"))
 			{
+				SetMember(TabWindows[i], "Visible", false, Engine);
 				i = tabId;
 			}
 			tabFront(i);
