@@ -78,8 +78,9 @@ public class EditorTests
 		Assert.False(File.Exists(root + "app1/5b/open3.txt"));
 		Assert.Equal("", form.E("open3.txt"));
 		File.WriteAllText(root + "app1/b.txt", "bbb");
-		new awin3().w("x^a.txt|b.txt");
+		form.eval3("new awin3().w('a.txt|b.txt');");
 		Assert.Contains("`pha.txt", jjj.TabPanel.tabs3);
+		Assert.Contains("`phb.txt", jjj.TabPanel.tabs3);
 		Assert.Equal("bbb", Current().Text);
 	}
 

@@ -8,8 +8,9 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	const string AppScript = "jjj.ScriptBridge.WriteText('mark.txt', form3.globalScope.opt + '|' + form3.globalScope.thisid + '|' + form3.globalScope.path3);"
-		+ "var t = new System.Windows.Forms.Timer(); t.add_Tick(function (s, e) { form3.currentForm.Close(); }); t.Start();";
+	// The timer's function runs after the form is made and still sees the script's b.
+	const string AppScript = "var b = form3.globalScope.opt + '|' + form3.globalScope.thisid + '|' + form3.globalScope.path3;"
+		+ "var t = new System.Windows.Forms.Timer(); t.add_Tick(function (s, e) { form3.currentForm.Close(); jjj.ScriptBridge.WriteText('mark.txt', b); }); t.Start();";
 
 	static string Install(string id)
 	{

@@ -21,6 +21,7 @@ namespace Microsoft.JScript.Vsa
 		private readonly Stack<ScriptObject> frames = new Stack<ScriptObject>();
 		private readonly GlobalScope globalScope = new GlobalScope();
 		private Jint.Engine jint;
+		internal int depth;
 
 		private VsaEngine(Type type)
 		{
@@ -166,8 +167,10 @@ namespace Microsoft.JScript
 		}
 
 		// Runs the code in the engine's top frame: its locals are script variables for the run
-		// and are written back afterwards; the names' earlier values are restored, so that an
-		// evaluation nested in another on the same engine leaves the outer one's variables alone.
+		// and are written back afterwards. They stay script variables, so that a function the
+		// code made still sees them, except after an evaluation nested in another on the same
+		// engine: there the names' earlier values are restored, so that it leaves the outer
+		// one's variables alone.
 		public static object JScriptEvaluate(object source, object unsafeOption, VsaEngine engine)
 		{
 			if (!(source is string code))
@@ -188,6 +191,7 @@ namespace Microsoft.JScript
 				global.Set(fields[i].name, given[i]);
 			}
 
+			engine.depth++;
 			try
 			{
 				JsValue result = jint.Evaluate(code);
@@ -204,7 +208,8 @@ namespace Microsoft.JScript
 			}
 			finally
 			{
-				for (int i = 0; i < fields.Length; i++)
+				engine.depth--;
+				for (int i = 0; engine.depth > 0 && i < fields.Length; i++)
 				{
 					if (saved[i] == null)
 					{
@@ -306,7 +311,8 @@ namespace Microsoft.JScript
 
 		// A Jint engine that sees the root namespaces of the loaded assemblies (and of those shipped
 		// beside the program, which scripts make by name, as apps do the edit tab's control) and, by
-		// bare name, the public types of the namespace of the given type (the global namespace without one).
+		// bare name, the public types of the namespace of the given type and those of the global
+		// namespace, the GAC's only where the type has no namespace.
 		internal static Jint.Engine NewEngine(Type type)
 		{
 			LoadShipped();
@@ -348,7 +354,7 @@ namespace Microsoft.JScript
 					continue;
 				}
 
-				foreach (Type t in Types(assembly)[ns])
+				foreach (Type t in assembly.GlobalAssemblyCache ? Types(assembly)[ns] : Types(assembly)[ns].Concat(Types(assembly)[""]))
 				{
 					if (Identifier.IsMatch(t.Name) && !global.HasProperty(t.Name))
 					{
