@@ -91,7 +91,9 @@ public class EditorTests
 		File.WriteAllText(root + "app1/5b/tempclose.txt", "old");
 		form.tempSaveAll();
 		Assert.Equal("old", File.ReadAllText(root + "app1/5b/tempclose.txt"));
-		form.E("open`pha.txt");
+		Directory.CreateDirectory(root + "app1/docs");
+		File.WriteAllText(root + "app1/docs/c.txt", "c");
+		panel.HandleCommand("new`tyedit`phdocs\\c.txt");
 		Current().Text = "a text that changed";
 		jjj.TabPanel.tabs3 = jjj.TabPanel.tabs3.Replace("`et", "`et1`x");
 		form.tempSaveAll();
@@ -100,6 +102,7 @@ public class EditorTests
 		Assert.EndsWith("|t19|a text that changed", state);
 		string[] copies = Directory.GetFiles(root + "app1/5b/tempfile");
 		Assert.Single(copies);
+		Assert.StartsWith("c", Path.GetFileName(copies[0]));
 		Assert.Equal("a text that changed", File.ReadAllText(copies[0]));
 	}
 

@@ -8,11 +8,12 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	// The timer's function runs after the form is made and still sees the script's b.
-	const string AppScript = "var b = form3.globalScope.opt + '|' + form3.globalScope.thisid + '|' + form3.globalScope.path3;"
-		+ "var t = new System.Windows.Forms.Timer(); t.add_Tick(function (s, e) { form3.currentForm.Close(); jjj.ScriptBridge.WriteText('mark.txt', b); }); t.Start();";
+	const string AppScript = "var b = form3.globalScope.opt + '|' + form3.globalScope.thisid + '|' + form3.globalScope.path3;";
 
-	static string Install(string id)
+	// The timer's function runs after the form is made and still sees the script's b.
+	const string Closer = "var t = new System.Windows.Forms.Timer(); t.add_Tick(function (s, e) { form3.currentForm.Close(); jjj.ScriptBridge.WriteText('mark.txt', b); }); t.Start();";
+
+	static string Install(string id, string script = AppScript)
 	{
 		string root = Path.GetTempPath() + "Start" + Guid.NewGuid().ToString("N").Substring(0, 8) + "/";
 		string built = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(StartTests).Assembly.Location), "../../../../5sys"));
@@ -23,7 +24,7 @@ public class StartTests
 		}
 		File.WriteAllText(root + "5sys/1option.3js", "form3.globalScope.opt = 'option';");
 		Directory.CreateDirectory(root + id + "/5");
-		File.WriteAllText(root + id + "/5/1.3js", AppScript);
+		File.WriteAllText(root + id + "/5/1.3js", script + Closer);
 		return root;
 	}
 
@@ -36,6 +37,7 @@ public class StartTests
 			process.Kill();
 		}
 		Assert.True(ended, "the window did not close");
+		Assert.Equal(0, process.ExitCode);
 		return File.ReadAllText(root + id + "/mark.txt");
 	}
 
@@ -52,5 +54,16 @@ public class StartTests
 		string root = Install("app2");
 		File.WriteAllText(root + "5sys/5b/e1.txt", "x|app2");
 		Assert.Equal("option|app2|" + root, Run(root, "app2", ""));
+	}
+
+	[Fact]
+	public void EndsCleanlyAfterItsWebServerRan()
+	{
+		string root = Install("web", "var b = new System.Net.WebClient().DownloadString(form3.path5 + 'x.txt');");
+		File.WriteAllText(root + "web/x.txt", "served");
+		for (int i = 0; i < 10; i++)
+		{
+			Assert.Equal("served", Run(root, "web", "web"));
+		}
 	}
 }

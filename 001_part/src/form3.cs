@@ -642,7 +642,7 @@ public partial class form3
 		}
 		else
 		{
-			e = new FileInfo(d);
+			e = new FileInfo(d.Replace('\\', Path.DirectorySeparatorChar));
 			g = e.Extension;
 			d = str(getMember(A, "path")) + "5b\\tempfile\\" + e.Name.Substring(0, e.Name.Length - g.Length);
 		}

@@ -26,6 +26,8 @@ namespace AppHost.client
 
 		private static HttpListener web;
 
+		private static Thread serving;
+
 		/// <summary>
 		/// Starts the one-shot Timer3 of globalScope; its tick runs the main form's bwork, which
 		/// stops and disposes it.
@@ -54,9 +56,9 @@ namespace AppHost.client
 			web.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			web.Start();
 			webaddress = "http://127.0.0.1:" + port + "/";
-			Thread thread = new Thread(serve);
-			thread.IsBackground = true;
-			thread.Start(web);
+			serving = new Thread(serve);
+			serving.IsBackground = true;
+			serving.Start(web);
 		}
 
 		private static void serve(object listener)
@@ -88,14 +90,18 @@ namespace AppHost.client
 		}
 
 		/// <summary>
-		/// The close hook: saves the table store and stops the web server.
+		/// The close hook: saves the table store and stops the web server, waiting for its thread to end
+		/// (Mono's Close alone leaves IsListening true, so the thread would spin until the program's end
+		/// aborts it, and Mono can crash on that).
 		/// </summary>
 		public static void thisClose3()
 		{
 			ClientData.w("`22dbsave`^");
 			if (web != null)
 			{
+				web.Stop();
 				web.Close();
+				serving.Join();
 				web = null;
 				webaddress = "";
 			}

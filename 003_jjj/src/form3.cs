@@ -383,8 +383,8 @@ namespace jjj {
 					object sizeTarget = sizeBinding.obj;
 					System.Windows.Forms.Form sizeForm;
 					if ((sizeForm = sizeTarget as System.Windows.Forms.Form) != null) {
-						sizeForm.Size = new System.Drawing.Size(155, 13);
-					} else sizeBinding.SetValue(new System.Drawing.Size(155, 13));
+						sizeForm.Size = new System.Drawing.Size(155, 20);
+					} else sizeBinding.SetValue(new System.Drawing.Size(155, 20));
 					textBinding.obj = Microsoft.JScript.Convert.ToObject((linkLabel1), ((INeedEngine)this).GetEngine());
 					object textTarget = textBinding.obj;
 					System.Windows.Forms.Form textForm;
