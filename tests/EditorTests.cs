@@ -117,6 +117,8 @@ public class EditorTests
 		Assert.Equal("okEventArgs", TestApp.Get("hit"));
 		form.ff(new Button { Name = "zz" }, EventArgs.Empty);
 		Assert.Equal("fallback zz", TestApp.Get("hit"));
+		form.ff2(new Button { Text = "Save file" }, EventArgs.Empty);
+		Assert.Equal("fallback Save file", TestApp.Get("hit"));
 		form.ff(new Button { Name = "cj" }, EventArgs.Empty);
 		Assert.Equal("section cj", TestApp.Get("hit"));
 	}

@@ -28,9 +28,9 @@ public class StartTests
 		return root;
 	}
 
-	static string Run(string root, string id, string args)
+	static string Run(string root, string id, string args, string exe = "jjj.exe")
 	{
-		Process process = Process.Start(new ProcessStartInfo("mono", "\"" + root + "5sys/jjj.exe\" " + args) { UseShellExecute = false });
+		Process process = Process.Start(new ProcessStartInfo("mono", "\"" + root + "5sys/" + exe + "\" " + args) { UseShellExecute = false });
 		bool ended = process.WaitForExit(60000);
 		if (!ended)
 		{
@@ -54,6 +54,10 @@ public class StartTests
 		string root = Install("app2");
 		File.WriteAllText(root + "5sys/5b/e1.txt", "x|app2");
 		Assert.Equal("option|app2|" + root, Run(root, "app2", ""));
+		// Hosted by vm.exe (a file name holding a backslash here), the real program comes first.
+		File.Copy(root + "5sys/jjj.exe", root + "5sys/5framework\\vm.exe");
+		File.Delete(root + "app2/mark.txt");
+		Assert.Equal("option|app2|" + root, Run(root, "app2", "\"" + root + "5sys/jjj.exe\"", "5framework\\vm.exe"));
 	}
 
 	[Fact]

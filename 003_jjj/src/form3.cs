@@ -169,9 +169,9 @@ namespace jjj {
 				// Set before the startup scripts run so they can reach this form.
 				form3.currentForm = this;
 				argsLengthBinding.obj = Microsoft.JScript.Convert.ToObject((args), ((INeedEngine)this).GetEngine());
-				// With no command-line arguments, the app id comes from 5sys\5b\e1.txt under
-				// path3, split on "|".
-				if (argsCountEquality.EvaluateEquality(argsLengthBinding.GetNonMissingValue(), 1)) {
+				// With no command-line arguments (past the real program in vm mode), the app id
+				// comes from 5sys\5b\e1.txt under path3, split on "|".
+				if (argsCountEquality.EvaluateEquality(argsLengthBinding.GetNonMissingValue(), exePath == firstArgument ? 1 : 2)) {
 					path3ReadBinding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 					splitBinding.obj = Microsoft.JScript.Convert.ToObject(ScriptBridge.ReadText(Microsoft.JScript.Convert.ToString(path3ReadBinding.GetNonMissingValue(), true) + "5sys\\5b\\e1.txt"), ((INeedEngine)this).GetEngine());
 					parts = splitBinding.Call(new object[] {"|"}, false, false, ((INeedEngine)this).GetEngine());
@@ -696,7 +696,7 @@ namespace jjj {
 				frame.localVars[2] = e;
 				frame.localVars[3] = sender;
 				frame.localVars[4] = handlerScript;
-				Microsoft.JScript.Eval.JScriptEvaluate("t=jjj.ScriptBridge.OrDefault(form3.globalScope." + Microsoft.JScript.Convert.ToString(obj, true) + Microsoft.JScript.Convert.ToString(eventKind, true) + ",form3.globalScope.ff" + Microsoft.JScript.Convert.ToString(eventKind, true) + ")", null, ((INeedEngine)this).GetEngine());
+				Microsoft.JScript.Eval.JScriptEvaluate("t=jjj.ScriptBridge.OrDefault(form3.globalScope[obj+s],form3.globalScope.ff" + Microsoft.JScript.Convert.ToString(eventKind, true) + ")", null, ((INeedEngine)this).GetEngine());
 				obj = frame.localVars[0];
 				eventKind = frame.localVars[1];
 				e = frame.localVars[2];

@@ -225,6 +225,7 @@ namespace jjj
             if (System.Convert.ToString(id) == "")
                 return;
             open23.openstr = new Regex(Regex.Escape("`" + id + "`")).Replace(System.Convert.ToString(open23.openstr), "`", 1);
+            ((IDictionary)open23.PopupRegistry).Remove(id);
         }
     }
 
