@@ -4,8 +4,9 @@ using System.Windows.Forms;
 using Xunit;
 
 /// <summary>
-/// form3's own part of 001: editor commands, hand-offs, backups on close and the event path, on a
-/// form made as the start makes it, with a tab panel in wb2 and the test's own edit3b helper.
+/// form3's editor part (form3.Editor.cs): editor commands, hand-offs, backups on close and the
+/// event path, on a form made as the start makes it, with a tab panel in wb2 and the test's own
+/// edit3b helper.
 /// </summary>
 public class EditorTests
 {

@@ -514,8 +514,8 @@ public partial class form3
 	
 	/// <summary>
 	/// With no path, the shared dialog is shown; cancelling it opens nothing. A path with no ":"
-	/// that does not start with "\\" is taken as relative to sss.path. A new edit tab is created
-	/// with the current time as "et" and the extension without its dot.
+	/// that does not start with "\\" is taken as relative to the app folder (path). A new edit
+	/// tab is created with the current time as "et" and the extension without its dot.
 	/// </summary>
 	public virtual string open3(object  g)
 	{
