@@ -11,11 +11,6 @@ namespace jjj
 	[Serializable]
 	public class ScriptBridge : INeedEngine
 	{
-		private const int EqualToken = 53;
-		private const int MinusToken = 47;
-		private const int GreaterThanToken = 57;
-		private const int LessThanToken = 58;
-
 		[NonSerialized]
 		private VsaEngine engine;
 
@@ -586,17 +581,17 @@ namespace jjj
 
 		private static bool LooseEquals(object left, object right)
 		{
-			return new Equality(EqualToken).EvaluateEquality(left, right);
+			return new Equality((int)JSToken.Equal).EvaluateEquality(left, right);
 		}
 
 		private static bool IsGreater(object left, object right)
 		{
-			return new Relational(GreaterThanToken).EvaluateRelational(left, right) > 0;
+			return new Relational((int)JSToken.GreaterThan).EvaluateRelational(left, right) > 0;
 		}
 
 		private static bool IsLess(object left, object right)
 		{
-			return new Relational(LessThanToken).EvaluateRelational(left, right) < 0;
+			return new Relational((int)JSToken.LessThan).EvaluateRelational(left, right) < 0;
 		}
 
 		private static object Add(object left, object right)
@@ -606,7 +601,7 @@ namespace jjj
 
 		private static object Subtract(object left, object right)
 		{
-			return new NumericBinary(MinusToken).EvaluateNumericBinary(left, right);
+			return new NumericBinary((int)JSToken.Minus).EvaluateNumericBinary(left, right);
 		}
 
 		private static object GetMember(object target, string name, VsaEngine scriptEngine = null)
