@@ -194,14 +194,14 @@ namespace jjj
 				}
 				if (Microsoft.JScript.Equality.JScriptEquals(ScriptBridge.ExtractDelimited(g, "ty"), "") && !Microsoft.JScript.Equality.JScriptEquals(TabWindows[h], DBNull.Value))
 				{
-					object tabf = TabWindows[h];
-					if (tabf is Control)
+					object window = TabWindows[h];
+					if (window is Control)
 					{
-						((Control)tabf).Refresh();
+						((Control)window).Refresh();
 					}
 					else
 					{
-						CallMember(tabf, "Refresh", new object[0], Engine);
+						CallMember(window, "Refresh", new object[0], Engine);
 					}
 				}
 				break;
@@ -224,63 +224,63 @@ namespace jjj
 				h = restoreTab(g, a);
 				break;
 			case "state":
-				object tabg = getItem(ScriptBridge.ExtractDelimited(g, "id"));
-				if (Microsoft.JScript.Equality.JScriptEquals(tabg, DBNull.Value))
+				object item = getItem(ScriptBridge.ExtractDelimited(g, "id"));
+				if (Microsoft.JScript.Equality.JScriptEquals(item, DBNull.Value))
 				{
 					return 0;
 				}
-				return GetMember(tabg, "state3", Engine);
+				return GetMember(item, "state3", Engine);
 			default:
 				break;
 			}
 			return h;
 		}
 
-		public virtual void tabWork3(string tab0, object tab1, object tab2)
+		public virtual void tabWork3(string command, object mode, object tx)
 		{
-			object tab3 = ScriptBridge.ExtractDelimited(tab0, "id");
-			string tab4 = "";
-			if (!Microsoft.JScript.Equality.JScriptEquals(tab3, ""))
+			object id = ScriptBridge.ExtractDelimited(command, "id");
+			string record = "";
+			if (!Microsoft.JScript.Equality.JScriptEquals(id, ""))
 			{
-				tab4 = ClientData.m("`ssid" + Microsoft.JScript.Convert.ToString(tab3, true), tabs3);
-				if (tab4 == "")
+				record = ClientData.m("`ssid" + Microsoft.JScript.Convert.ToString(id, true), tabs3);
+				if (record == "")
 				{
-					if (Microsoft.JScript.Equality.JScriptEquals(tab1, 1) || Microsoft.JScript.Equality.JScriptEquals(tab1, 4))
+					if (Microsoft.JScript.Equality.JScriptEquals(mode, 1) || Microsoft.JScript.Equality.JScriptEquals(mode, 4))
 					{
-						tabNew(tab0, "");
+						tabNew(command, "");
 					}
 				}
 				else
 				{
-					if (Microsoft.JScript.Equality.JScriptEquals(tab1, 4))
+					if (Microsoft.JScript.Equality.JScriptEquals(mode, 4))
 					{
-						string tab5 = WebPage.urlWork(Microsoft.JScript.Convert.ToString(ScriptBridge.ExtractDelimited(tab0, "ur"), true));
-						if (tab5 != "")
+						string url = WebPage.urlWork(Microsoft.JScript.Convert.ToString(ScriptBridge.ExtractDelimited(command, "ur"), true));
+						if (url != "")
 						{
-							CallMember(TabWindows[tab3], "Navigate", new object[] { tab5 }, Engine);
+							CallMember(TabWindows[id], "Navigate", new object[] { url }, Engine);
 						}
 					}
-					tabFront(tab3);
+					tabFront(id);
 				}
 			}
 			else
 			{
-				object tab6 = ScriptBridge.ExtractDelimited(ClientData.m("`ssid" + Microsoft.JScript.Convert.ToString(tabId, true), tabs3), "ty");
-				if (Microsoft.JScript.Equality.JScriptEquals(tab6, "edit"))
+				object type = ScriptBridge.ExtractDelimited(ClientData.m("`ssid" + Microsoft.JScript.Convert.ToString(tabId, true), tabs3), "ty");
+				if (Microsoft.JScript.Equality.JScriptEquals(type, "edit"))
 				{
 					return;
 				}
 				if (Microsoft.JScript.Convert.ToBoolean(CallMember(tabId, "StartsWith", new object[] { "pP_" }, Engine), true))
 				{
-					string tab5 = WebPage.urlWork(Microsoft.JScript.Convert.ToString(ScriptBridge.ExtractDelimited(tab0, "ur"), true));
-					if (tab5 != "")
+					string url = WebPage.urlWork(Microsoft.JScript.Convert.ToString(ScriptBridge.ExtractDelimited(command, "ur"), true));
+					if (url != "")
 					{
-						CallMember(TabWindows[tabId], "Navigate", new object[] { tab5 }, Engine);
+						CallMember(TabWindows[tabId], "Navigate", new object[] { url }, Engine);
 					}
 				}
-				else if (Microsoft.JScript.Equality.JScriptEquals(tab1, 1))
+				else if (Microsoft.JScript.Equality.JScriptEquals(mode, 1))
 				{
-					tabNew(tab0, "");
+					tabNew(command, "");
 				}
 			}
 		}
@@ -324,26 +324,25 @@ namespace jjj
 
 					object editor = GetMember(form3.globalScope, "edit3b", Engine);
 					TabWindows[i] = CallMember(editor, "te", new object[] { g }, Engine);
-					object txa = TabWindows[i];
-					SetMember(txa, "Dock", DockStyle.Fill, Engine);
+					object control = TabWindows[i];
+					SetMember(control, "Dock", DockStyle.Fill, Engine);
 
-					this.Controls.Add((Control)txa);
+					this.Controls.Add((Control)control);
 
-					SetMember(txa, "ShowVRuler", false, Engine);
+					SetMember(control, "ShowVRuler", false, Engine);
 					if (Microsoft.JScript.Convert.ToString(tx, true).Length > 1)
 					{
-						SetMember(txa, "Text", Microsoft.JScript.Convert.ToString(tx, true).Substring(1), Engine);
+						SetMember(control, "Text", Microsoft.JScript.Convert.ToString(tx, true).Substring(1), Engine);
 					}
 					else
 					{
-						CallMember(GetMember(form3.globalScope, "edit3b", Engine), "read3", new object[] { txa }, Engine);
+						CallMember(GetMember(form3.globalScope, "edit3b", Engine), "read3", new object[] { control }, Engine);
 					}
 				}
 				catch (Exception o)
 				{
-					object txn = Microsoft.JScript.Try.JScriptExceptionValue(o, Engine);
-					string txm = "32433";
-					MessageBox.Show(txm + Microsoft.JScript.Convert.ToString(GetMember(txn, "message", Engine), true));
+					object error = Microsoft.JScript.Try.JScriptExceptionValue(o, Engine);
+					MessageBox.Show("32433" + Microsoft.JScript.Convert.ToString(GetMember(error, "message", Engine), true));
 				}
 			}
 			else
@@ -680,15 +679,7 @@ namespace jjj
 			}
 			this.Controls.Add((Control)j);
 			string key = "`22make`vvid" + Microsoft.JScript.Convert.ToString(i, true);
-			if (j is open23)
-			{
-				open23 j8 = (open23)j;
-				j8.QueryArgs = ClientData.m(key, Microsoft.JScript.Convert.ToString(j8.QueryArgs, true));
-			}
-			else
-			{
-				SetMember(j, "g", ClientData.m(key, Microsoft.JScript.Convert.ToString(GetMember(j, "g", Engine), true)), Engine);
-			}
+			SetMember(j, "g", ClientData.m(key, Microsoft.JScript.Convert.ToString(GetMember(j, "g", Engine), true)), Engine);
 			SetMember(j, "documentTitle", new LateBinding("web5_DocumentTitleChanged3", this).GetValue2(), Engine);
 			SetMember(j, "newWindow", new LateBinding("OpenUrlInNewTab", this).GetValue2(), Engine);
 			string k = WebPage.urlWork(Microsoft.JScript.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ur"), true));
