@@ -7,8 +7,6 @@ using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Windows.Forms;
 
-using System.Dynamic;
-
 
 namespace jjj
 {
@@ -44,20 +42,14 @@ namespace jjj
                         if (System.Convert.ToString(open23.openstr).IndexOf("`" + id + "`", StringComparison.Ordinal) == -1)
                         {
                             registry[id] = new open23(g);
-                            if (registry[id] is System.Windows.Forms.Form)
-                                ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
-                            else
-                                ((dynamic)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                            ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
                         }
                         else
                         {
                             str = AppHost.client.WebPage.urlWork(System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ur")));
 
-                            object browser = ((dynamic)registry[id]).WebBrowserControl;
-                            if (browser is TabPanel)
-                                ((TabPanel)browser).Navigate(str);
-                            else
-                                ((dynamic)browser).Navigate(str);
+                            object browser = ((open23)registry[id]).WebBrowserControl;
+                            ((WebBrowser)browser).Navigate(str);
                         }
                     }
 
@@ -88,22 +80,13 @@ namespace jjj
                             if (System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ty")) == "msg")
                             {
 
-                                if (registry[id] is System.Windows.Forms.Form)
-                                    ((System.Windows.Forms.Form)registry[id]).TopMost = true;
-                                else
-                                    ((dynamic)registry[id]).TopMost = true;
+                                ((System.Windows.Forms.Form)registry[id]).TopMost = true;
 
-                                if (registry[id] is System.Windows.Forms.Control)
-                                    ((System.Windows.Forms.Control)registry[id]).Show();
-                                else
-                                    ((dynamic)registry[id]).Show();
+                                ((System.Windows.Forms.Control)registry[id]).Show();
                             }
                             else
                             {
-                                if (registry[id] is System.Windows.Forms.Form)
-                                    ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
-                                else
-                                    ((dynamic)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
+                                ((System.Windows.Forms.Form)registry[id]).Show(AppHost.client.AppSettings.fm1.Owner);
                             }
 
 
@@ -124,10 +107,7 @@ namespace jjj
                     id = ScriptBridge.ExtractDelimited(g, "id");
                     if (!(registry[id] == null || registry[id] is DBNull))
                     {
-                        if (registry[id] is System.Windows.Forms.Form)
-                            ((System.Windows.Forms.Form)registry[id]).Close();
-                        else
-                            ((dynamic)registry[id]).Close();
+                        ((System.Windows.Forms.Form)registry[id]).Close();
                     }
                     break;
             }
@@ -203,10 +183,7 @@ namespace jjj
             if (url != "")
             {
                 url = AppHost.client.WebPage.urlWork(url);
-                if (WebBrowserControl is TabPanel)
-                    ((TabPanel)WebBrowserControl).Navigate(url);
-                else
-                    ((dynamic)WebBrowserControl).Navigate(url);
+                ((WebBrowser)WebBrowserControl).Navigate(url);
             }
 
             this.ResumeLayout(false);
