@@ -339,10 +339,9 @@ namespace jjj {
 					scriptPath = Microsoft.JScript.Convert.ToString(thisIdScriptBinding.GetNonMissingValue(), true) + "\\5\\1.3js";
 					thisIdPrefixBinding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 					if (prefixEquality.EvaluateEquality(thisIdPrefixBinding.Call(new object[] {0}, false, true, ((INeedEngine)this).GetEngine()), "@")) {
-						string sysFolder = "5sys\\";
 						thisIdNameBinding.obj = Microsoft.JScript.Convert.ToObject((globalScope), ((INeedEngine)this).GetEngine());
 						substringBinding.obj = Microsoft.JScript.Convert.ToObject((thisIdNameBinding.GetNonMissingValue()), ((INeedEngine)this).GetEngine());
-						scriptPath = sysFolder + Microsoft.JScript.Convert.ToString(substringBinding.Call(new object[] {1}, false, false, ((INeedEngine)this).GetEngine()), true) + ".3js";
+						scriptPath = "5sys\\" + Microsoft.JScript.Convert.ToString(substringBinding.Call(new object[] {1}, false, false, ((INeedEngine)this).GetEngine()), true) + ".3js";
 					}
 					frame.localVars[0] = args;
 					frame.localVars[1] = exePath;
@@ -363,34 +362,20 @@ namespace jjj {
 					result = frame.localVars[7];
 				} catch (System.Exception ex) {
 					error = Microsoft.JScript.Try.JScriptExceptionValue((ex), ((INeedEngine)this).GetEngine());
-					string errorCode = "432d ";
 					messageBinding.obj = Microsoft.JScript.Convert.ToObject((error), ((INeedEngine)this).GetEngine());
 					// The alert shows the error message and the resolved path of whichever script
 					// failed.
-					this.alert(errorCode + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true) + "\r\n" + global::AppHost.client.FileResolver.jdFile(Microsoft.JScript.Convert.ToString(scriptPath, true)));
+					this.alert("432d " + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true) + "\r\n" + global::AppHost.client.FileResolver.jdFile(Microsoft.JScript.Convert.ToString(scriptPath, true)));
 				}
 				// nullValue is set to DBNull in the static constructor, so the repair link is
-				// added unless something reassigns nullValue. The Form checks only short-cut the
-				// late-bound set; linkLabel1 is a LinkLabel, so the late-bound path is used.
+				// added unless something reassigns nullValue.
 				if (Microsoft.JScript.Equality.JScriptEquals(form3.nullValue, System.DBNull.Value)) {
 					locationBinding.obj = Microsoft.JScript.Convert.ToObject((linkLabel1), ((INeedEngine)this).GetEngine());
-					object locationTarget = locationBinding.obj;
-					System.Windows.Forms.Form locationForm;
-					if ((locationForm = locationTarget as System.Windows.Forms.Form) != null) {
-						locationForm.Location = new System.Drawing.Point(24, 23);
-					} else locationBinding.SetValue(new System.Drawing.Point(24, 23));
+					locationBinding.SetValue(new System.Drawing.Point(24, 23));
 					sizeBinding.obj = Microsoft.JScript.Convert.ToObject((linkLabel1), ((INeedEngine)this).GetEngine());
-					object sizeTarget = sizeBinding.obj;
-					System.Windows.Forms.Form sizeForm;
-					if ((sizeForm = sizeTarget as System.Windows.Forms.Form) != null) {
-						sizeForm.Size = new System.Drawing.Size(155, 20);
-					} else sizeBinding.SetValue(new System.Drawing.Size(155, 20));
+					sizeBinding.SetValue(new System.Drawing.Size(155, 20));
 					textBinding.obj = Microsoft.JScript.Convert.ToObject((linkLabel1), ((INeedEngine)this).GetEngine());
-					object textTarget = textBinding.obj;
-					System.Windows.Forms.Form textForm;
-					if ((textForm = textTarget as System.Windows.Forms.Form) != null) {
-						textForm.Text = "如果打开失败，点此进行修复式更新！";
-					} else textBinding.SetValue("如果打开失败，点此进行修复式更新！");
+					textBinding.SetValue("如果打开失败，点此进行修复式更新！");
 					linkClickedBinding.obj = Microsoft.JScript.Convert.ToObject((linkLabel1), ((INeedEngine)this).GetEngine());
 					linkClickedBinding.Call(new object[] {
 						clickHandlerBinding.GetValue2()
@@ -562,9 +547,8 @@ namespace jjj {
 						error = frame.localVars[6];
 					} catch (System.Exception ex) {
 						error = Microsoft.JScript.Try.JScriptExceptionValue((ex), ((INeedEngine)this).GetEngine());
-						string errorPrefix = "`--er`08csjs ";
 						messageBinding.obj = Microsoft.JScript.Convert.ToObject((error), ((INeedEngine)this).GetEngine());
-						output = errorPrefix + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true) + "\r\n" + Microsoft.JScript.Convert.ToString(script, true);
+						output = "`--er`08csjs " + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true) + "\r\n" + Microsoft.JScript.Convert.ToString(script, true);
 					}
 					returnValue = GlobalObject.String.Invoke(output);
 				}
@@ -744,9 +728,8 @@ namespace jjj {
 							// Errors from plain handlers are swallowed. They are logged with the
 							// "w432 " prefix only while test is false.
 							if (!Microsoft.JScript.Convert.ToBoolean(testBinding.GetNonMissingValue(), true)) {
-								string errorCode = "w432 ";
 								messageBinding.obj = Microsoft.JScript.Convert.ToObject((exceptionValue), ((INeedEngine)this).GetEngine());
-								global::AppHost.client.AppSettings.erlog(errorCode + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true));
+								global::AppHost.client.AppSettings.erlog("w432 " + Microsoft.JScript.Convert.ToString(messageBinding.GetNonMissingValue(), true));
 							}
 						}
 					}
