@@ -453,7 +453,7 @@ namespace Updater
                 + "`fa" + AppState.faid
                 + "`hs"+HashUtil.filehash(FileHelper.filepath(AppState.path3 + @"5sys\new"+typ + ".exe"));
             string ultext = WebHelper.httpget(url1, null);
-            g1 = ultext;
+            answer = ultext;
             string urltext3 = "";
             int run3=ultext.IndexOf("^");
             if (run3 != -1) urltext3 = ultext.Substring(0, run3); else urltext3 = ultext;
@@ -490,11 +490,11 @@ namespace Updater
                 er(TableDatabase.GetTagValue(rr2, "08")+"\r\n"+ AppState.webaddress + "b.aspx?g=`11client`22new2`fa" + AppState.faid);
                 return;
             }
-            if (HashUtil.filehash(fi.FullName) != TableDatabase.GetTagValue(g1,"hs"))
+            if (HashUtil.filehash(fi.FullName) != TableDatabase.GetTagValue(answer,"hs"))
             {
                 er("下载升级程序出错，大小与验证的大小不一致，请重试或检查网络情况！\r\n"
                     + HashUtil.filehash(fi.FullName)+"\r\n"
-                    + TableDatabase.GetTagValue(g1,"hs")+"\r\n"+g1);
+                    + TableDatabase.GetTagValue(answer,"hs")+"\r\n"+answer);
                 return ;
             }
             AppState.text = "`tycopy";
@@ -503,7 +503,7 @@ namespace Updater
         public static void listrun() {
             string s1 = "";
             string[] aa;
-            aa = g1.Split('^');
+            aa = answer.Split('^');
             string b1 = "";
             string sr = "";
             int r; string b2,f3,f4,ss;
@@ -557,7 +557,7 @@ namespace Updater
             FileHelper.WriteText(s1, "5454.txt");
             if (sr == "")
             {
-                ss = TableDatabase.GetTagValue(g1, "vr");
+                ss = TableDatabase.GetTagValue(answer, "vr");
                 if (ss != "" && ss != "0")
                     TableDatabase.ExecuteRequest("`22trmake`dbupdatec`tbver^" +
                             "`ss@i=" + AppState.faid + "`@i" + AppState.faid + "`nw2`vr" + ss);
@@ -572,23 +572,23 @@ namespace Updater
                 + "`fa" + AppState.faid
                 + "`hs" + b3
                 + sr;
-            g1=WebHelper.httpget(url, null);
-            if (TableDatabase.GetTagValue(g1, "zi") == b3)
+            answer=WebHelper.httpget(url, null);
+            if (TableDatabase.GetTagValue(answer, "zi") == b3)
             {
                 downzip();
             }
             else er("更新失败！");
         }
         #region 下载文件
-        private static string g1;
+        private static string answer;
         public static  void downzip()
         {
 
             netd = new System.Net.WebClient();
             netd.DownloadDataCompleted += new System.Net.DownloadDataCompletedEventHandler(downend);
-            netd.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(downybyb);
+            netd.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(downloadProgress);
             netd.DownloadDataAsync(new Uri(AppState.webaddress + "5file/update/" + AppState.faid + "zip/" 
-                + TableDatabase.GetTagValue(g1,"zi")+ ".zip"));
+                + TableDatabase.GetTagValue(answer,"zi")+ ".zip"));
             AppState.progress1 = 150;
         }
 
@@ -611,7 +611,7 @@ namespace Updater
                 er("写入文件失败！");
                 return;
             }
-            if (HashUtil.filehash(fi.FullName) != TableDatabase.GetTagValue(g1,"hs"))
+            if (HashUtil.filehash(fi.FullName) != TableDatabase.GetTagValue(answer,"hs"))
             {
                 er("下载的文件检验错误，需重新下载！");
                 return;
@@ -634,7 +634,7 @@ namespace Updater
             } 
 
             TableDatabase.ExecuteRequest("`22trmake`dbupdatec`tbver^" +
-           "`ss@i=" + AppState.faid + "`@i" + AppState.faid + "`nw2`vr" + TableDatabase.GetTagValue(g1, "vr"));
+           "`ss@i=" + AppState.faid + "`@i" + AppState.faid + "`nw2`vr" + TableDatabase.GetTagValue(answer, "vr"));
             
             AppState.AppendMessage("更新完成。");
             AppState.RunState = 3;
@@ -645,7 +645,7 @@ namespace Updater
             er("出错：" + exception.Message);
         }
 
-        private static void downybyb(object sender, System.Net.DownloadProgressChangedEventArgs e)
+        private static void downloadProgress(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
             long l;
             if (e.TotalBytesToReceive > 3333)
@@ -761,7 +761,7 @@ namespace Updater
         /// </summary>
         public static string webaddress = "";
         public static string text;
-        private static string fn3;
+        private static string exeVersionTag;
         private static string path3b = null;
         private static string pathb = null;
         /// <summary>
@@ -844,15 +844,15 @@ namespace Updater
         }
         public static string ExeVersionTag {
             get {
-                if (fn3 != null) return fn3;
+                if (exeVersionTag != null) return exeVersionTag;
                 string p=Path.GetFileName(System.Windows.Forms.Application.ExecutablePath).ToLower();
                 int l=p.LastIndexOf(".");
-                if (l == -1) { fn3 = "3"; return fn3; }
+                if (l == -1) { exeVersionTag = "3"; return exeVersionTag; }
                 p = p.Substring(0, l);
                 l = p.LastIndexOf(@"new");
-                if (l != -1 && l + 3 < p.Length) fn3 = p.Substring(l + 3);
-                else fn3="3";
-                return fn3;
+                if (l != -1 && l + 3 < p.Length) exeVersionTag = p.Substring(l + 3);
+                else exeVersionTag="3";
+                return exeVersionTag;
             }
             }
         internal static void erlog(string p)
