@@ -40,64 +40,64 @@ public partial class form3
 	/// </summary>
 	public virtual void tempSaveAll()
 	{
-		ArrayObject c = Globals.ConstructArrayLiteral(new object[0]);
+		ArrayObject pieces = Globals.ConstructArrayLiteral(new object[0]);
 		
-		double g = AppHost.client.TextFileStore.IntTime();
+		double now = AppHost.client.TextFileStore.IntTime();
 		
-		ArrayObject d = StringPrototype.split(jjj.TabPanel.tabs3, engine, "^", Microsoft.JScript.Missing.Value);
+		ArrayObject records = StringPrototype.split(jjj.TabPanel.tabs3, engine, "^", Microsoft.JScript.Missing.Value);
 		double i = 0;
 		
-		while (i < num(d.length))
+		while (i < num(records.length))
 		{
-			object e = Gt3(d[i], "id");
+			object id = Gt3(records[i], "id");
 			// Entries with no id, including the empty piece after a trailing "^", are skipped.
-			if (Equality.JScriptEquals(e, ""))
+			if (Equality.JScriptEquals(id, ""))
 			{}
 			else
 			{
-				if (Equality.JScriptEquals(Gt3(d[i], "ty"), "edit"))
+				if (Equality.JScriptEquals(Gt3(records[i], "ty"), "edit"))
 				{
-					object g1 = callMember(wb2, "getItem", e);
-					if (!isNullValue(g1))
+					object item = callMember(wb2, "getItem", id);
+					if (!isNullValue(item))
 					{
-						object m = d[i];
+						object record = records[i];
 						
-						object n = getMember(g1, "Text");
+						object text = getMember(item, "Text");
 						
-						if (!Equality.JScriptEquals(n, ""))
+						if (!Equality.JScriptEquals(text, ""))
 						{
-							string q = AppHost.client.FileResolver.strhash(str(n));
-							object r = AppHost.client.TextFileStore.Gt3(str(m), "et");
+							string hash = AppHost.client.FileResolver.strhash(str(text));
+							object editTime = AppHost.client.TextFileStore.Gt3(str(record), "et");
 							// A tab with no "et" field counts as time 0, so its first change is
 							// always old enough to back up.
-							if (Equality.JScriptEquals(r, ""))
+							if (Equality.JScriptEquals(editTime, ""))
 							{
-								r = 0;
+								editTime = 0;
 							}
 							else
 							{
-								r = num(r);
+								editTime = num(editTime);
 							}
 							
-							object s = callMember(getMember(A, "edit3b"), "hs", g1);
+							object savedHash = callMember(getMember(A, "edit3b"), "hs", item);
 							// A backup is taken only when the last one is more than 10 old and the
 							// text hash differs from the saved hash. The tab record is then
 							// stamped with the current time and hash.
-							if (num(r) < g - 10 && !Equality.JScriptEquals(s, q))
+							if (num(editTime) < now - 10 && !Equality.JScriptEquals(savedHash, hash))
 							{
-								jjj.TabPanel.tabs3 = AppHost.client.ClientData.m("`22make^`ssid" + str(e) + "`et" + Microsoft.JScript.Convert.ToString(g) + "`h2" + q, jjj.TabPanel.tabs3);
+								jjj.TabPanel.tabs3 = AppHost.client.ClientData.m("`22make^`ssid" + str(id) + "`et" + Microsoft.JScript.Convert.ToString(now) + "`h2" + hash, jjj.TabPanel.tabs3);
 								
-								tempSaveFile(e);
+								tempSaveFile(id);
 							}
 							
 							// Each piece is length-prefixed, so "|g5|abcde" is followed directly
 							// by the next piece. This way the joined text can be split without
 							// escaping the "|" or "^" inside records.
-							c[c.length] = "|g" + str(getMember(m, "length")) + "|" + str(m);
+							pieces[pieces.length] = "|g" + str(getMember(record, "length")) + "|" + str(record);
 							
-							if (!Equality.JScriptEquals(s, q))
+							if (!Equality.JScriptEquals(savedHash, hash))
 							{
-								c[c.length] = "|t" + str(getMember(n, "length")) + "|" + str(n);
+								pieces[pieces.length] = "|t" + str(getMember(text, "length")) + "|" + str(text);
 							}
 						}
 					}
@@ -107,22 +107,22 @@ public partial class form3
 			i = i + 1;
 		}
 		
-		string t = ArrayPrototype.join(c, "");
+		string state = ArrayPrototype.join(pieces, "");
 		
-		// With no edit tabs, t is empty. An existing state file of 10 or more bytes is then
+		// With no edit tabs, state is empty. An existing state file of 10 or more bytes is then
 		// overwritten with the empty text so stale state is cleared. A missing or tiny file is
 		// left alone.
-		if (t.Length < 3)
+		if (state.Length < 3)
 		{
 			//看是否有状态文件
-			FileInfo f1 = new FileInfo((str(getMember(A, "path")) + "5b\\tempclose.txt").Replace('\\', Path.DirectorySeparatorChar));
-			if (!f1.Exists || f1.Length < 10)
+			FileInfo stateFile = new FileInfo((str(getMember(A, "path")) + "5b\\tempclose.txt").Replace('\\', Path.DirectorySeparatorChar));
+			if (!stateFile.Exists || stateFile.Length < 10)
 			{
 				return;
 			}
 		}
 		
-		jjj.ScriptBridge.WriteText("5b\\tempclose.txt", t);
+		jjj.ScriptBridge.WriteText("5b\\tempclose.txt", state);
 	}
 	
 	/// <summary>
@@ -615,58 +615,58 @@ public partial class form3
 	/// </summary>
 	internal virtual void tempSaveFile(object  i)
 	{
-		FileInfo e;
+		FileInfo file;
 		int q;
-		object a = callMember(wb2, "getItem", i);
+		object item = callMember(wb2, "getItem", i);
 		
-		if (isNullValue(a))
+		if (isNullValue(item))
 		{
 			return;
 		}
 		
-		string c = AppHost.client.ClientData.m("`ssid" + str(i), jjj.TabPanel.tabs3);
-		string d = str(Gt3(c, "ph"));
-		System.DateTime m = System.DateTime.Now;
+		string record = AppHost.client.ClientData.m("`ssid" + str(i), jjj.TabPanel.tabs3);
+		string backup = str(Gt3(record, "ph"));
+		System.DateTime time = System.DateTime.Now;
 		
-		if (num(getMember(getMember(a, "Text"), "length")) < 10)
+		if (num(getMember(getMember(item, "Text"), "length")) < 10)
 		{
 			return;
 		}
 		
-		string g;
-		if (d == "")
+		string extension;
+		if (backup == "")
 		{
 			
-			d = str(getMember(A, "path")) + "5b\\tempfile\\" + "temp" + str(i) + "file";
-			g = "." + jjj.ScriptBridge.OrDefault(str(Gt3(c, "ex")), "txt");
+			backup = str(getMember(A, "path")) + "5b\\tempfile\\" + "temp" + str(i) + "file";
+			extension = "." + jjj.ScriptBridge.OrDefault(str(Gt3(record, "ex")), "txt");
 		}
 		else
 		{
-			e = new FileInfo(d.Replace('\\', Path.DirectorySeparatorChar));
-			g = e.Extension;
-			d = str(getMember(A, "path")) + "5b\\tempfile\\" + e.Name.Substring(0, e.Name.Length - g.Length);
+			file = new FileInfo(backup.Replace('\\', Path.DirectorySeparatorChar));
+			extension = file.Extension;
+			backup = str(getMember(A, "path")) + "5b\\tempfile\\" + file.Name.Substring(0, file.Name.Length - extension.Length);
 		}
-		d = d.Replace('\\', Path.DirectorySeparatorChar);
-		d = d + m.Year + mm(m.Month) + mm(m.Day) + mm(m.Hour) + mm(m.Minute);
-		e = new FileInfo(d + g);
-		if (e.Exists)
+		backup = backup.Replace('\\', Path.DirectorySeparatorChar);
+		backup = backup + time.Year + mm(time.Month) + mm(time.Day) + mm(time.Hour) + mm(time.Minute);
+		file = new FileInfo(backup + extension);
+		if (file.Exists)
 		{
 			
-			string n = "abcdefghijklmnopqrstuvwxyz";
+			string letters = "abcdefghijklmnopqrstuvwxyz";
 			q = 0;
 			
 			while(true)
 			{
-				if (!(q < n.Length))
+				if (!(q < letters.Length))
 				{
 					break;
 				}
-				e = new FileInfo(d + n[q] + g);
-				if (e.Exists)
+				file = new FileInfo(backup + letters[q] + extension);
+				if (file.Exists)
 				{}
 				else
 				{
-					d = d + n[q];
+					backup = backup + letters[q];
 					break;
 				}
 				q = q + 1;
@@ -674,26 +674,26 @@ public partial class form3
 			
 		}
 		
-		jjj.ScriptBridge.WriteText(d + g, getMember(a, "Text"));
+		jjj.ScriptBridge.WriteText(backup + extension, getMember(item, "Text"));
 		
 		//超过1000个时移除7天前的
-		DirectoryInfo r = new DirectoryInfo((str(getMember(A, "path")) + "5b\\tempfile\\").Replace('\\', Path.DirectorySeparatorChar));
-		FileInfo[] s = r.GetFiles();
-		// Pruning runs only when the folder held 1000 or more files, counted before this write.
+		DirectoryInfo folder = new DirectoryInfo((str(getMember(A, "path")) + "5b\\tempfile\\").Replace('\\', Path.DirectorySeparatorChar));
+		FileInfo[] files = folder.GetFiles();
+		// Pruning runs only when the folder holds 1000 or more files, this copy included.
 		// Only files older than 7 days are deleted.
-		if (s.Length < 1000)
+		if (files.Length < 1000)
 		{
 			return;
 		}
 		
-		m = System.DateTime.Now.AddDays(-7);
+		time = System.DateTime.Now.AddDays(-7);
 		
 		q = 0;
-		while (q < s.Length)
+		while (q < files.Length)
 		{
-			if (s[q].LastWriteTime < m)
+			if (files[q].LastWriteTime < time)
 			{
-				s[q].Delete();
+				files[q].Delete();
 			}
 			q = q + 1;
 		}
