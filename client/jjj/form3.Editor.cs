@@ -311,19 +311,19 @@ public partial class form3
 		}
 		if (command == "open3.txt")
 		{
-			FileInfo f1 = new FileInfo((str(getMember(A, "path")) + "5b\\open3.txt").Replace('\\', Path.DirectorySeparatorChar));
-			if (!f1.Exists)
+			FileInfo handOff = new FileInfo((str(getMember(A, "path")) + "5b\\open3.txt").Replace('\\', Path.DirectorySeparatorChar));
+			if (!handOff.Exists)
 			{
 				return "";
 			}
-			if (f1.Length < 10)
+			if (handOff.Length < 10)
 			{
 				return "";
 			}
-			a1 = jjj.ScriptBridge.ReadText(f1.FullName);
+			a1 = jjj.ScriptBridge.ReadText(handOff.FullName);
 			// open3.txt is read once and then deleted, so each request is handled only once. Files
 			// under 10 bytes are ignored.
-			f1.Delete();
+			handOff.Delete();
 			
 			return a1;
 		}
@@ -529,23 +529,23 @@ public partial class form3
 			
 			if (!string.IsNullOrEmpty(str(getMember(getMember(A, "fileopen"), "InitialDirectory"))))
 			{
-				DirectoryInfo aa = new DirectoryInfo(str(getMember(getMember(A, "fileopen"), "InitialDirectory")));
-				if (aa.Exists == false)
+				DirectoryInfo folder = new DirectoryInfo(str(getMember(getMember(A, "fileopen"), "InitialDirectory")));
+				if (folder.Exists == false)
 				{
 					setMember(getMember(A, "fileopen"), "InitialDirectory", System.DBNull.Value);
 				}
 			}
 			
-			object ii = getMember(A, "fileopen");
-			setMember(ii, "FileName", "");
-			System.Windows.Forms.Form dialogForm = ii as System.Windows.Forms.Form;
+			object dialog = getMember(A, "fileopen");
+			setMember(dialog, "FileName", "");
+			System.Windows.Forms.Form dialogForm = dialog as System.Windows.Forms.Form;
 			if (dialogForm != null)
 			{
 				dialogForm.ShowDialog();
 			}
 			else
 			{
-				callMember(ii, "ShowDialog");
+				callMember(dialog, "ShowDialog");
 			}
 			a = getMember(getMember(A, "fileopen"), "FileName");
 			if (string.IsNullOrEmpty(str(a)))
