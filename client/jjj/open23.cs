@@ -214,53 +214,20 @@ namespace jjj
         public static void newWin(object g)
         {
         }
-
-        private void z()
-        {
-        }
-
-        public ScriptableWebBrowser()
-        {
-            this.z();
-        }
     }
 
     [Serializable]
     public class edit5
     {
-        private void z()
-        {
-        }
-
-        public edit5()
-        {
-            this.z();
-        }
     }
 
     [Serializable]
     public class iframe5
     {
-        private void z()
-        {
-        }
-
-        public iframe5()
-        {
-            this.z();
-        }
     }
 
     [Serializable]
     public class FunctionHost
     {
-        private void z()
-        {
-        }
-
-        public FunctionHost()
-        {
-            this.z();
-        }
     }
 }
