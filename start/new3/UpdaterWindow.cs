@@ -57,7 +57,7 @@ class UpdaterWindow : Form
 			info.SelectionStart = info.Text.Length;
 			info.ScrollToCaret();
 		}
-		bar.Value = Math.Max(0, Math.Min(1000, AppState.progress1));
+		bar.Value = Math.Max(0, Math.Min(bar.Maximum, AppState.progress1));
 		string t = AppState.text ?? "";
 		if (t.StartsWith("`tytitle`01")) Text = t.Substring(11);
 		if (AppState.RunState == 2) state.Text = AppState.alertstr;
