@@ -15,7 +15,7 @@ namespace jjj
     {
         public static object HandleOpenRequest(object g)
         {
-            object oi = null;
+            object popup = null;
 
             if (!System.Convert.ToString(g).StartsWith("`", StringComparison.Ordinal))
             {
@@ -23,12 +23,12 @@ namespace jjj
             }
 
 
-            object f = ScriptBridge.ExtractDelimited(g, "22");
+            object command = ScriptBridge.ExtractDelimited(g, "22");
 
-            string str = "";
+            string url = "";
             IDictionary registry = (IDictionary)open23.PopupRegistry;
 
-            switch (System.Convert.ToString(f))
+            switch (System.Convert.ToString(command))
             {
                 case "go":
 
@@ -46,10 +46,10 @@ namespace jjj
                         }
                         else
                         {
-                            str = AppHost.client.WebPage.urlWork(System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ur")));
+                            url = AppHost.client.WebPage.urlWork(System.Convert.ToString(ScriptBridge.ExtractDelimited(g, "ur")));
 
                             object browser = ((open23)registry[id]).WebBrowserControl;
-                            ((WebBrowser)browser).Navigate(str);
+                            ((WebBrowser)browser).Navigate(url);
                         }
                     }
 
@@ -99,9 +99,9 @@ namespace jjj
                 case "get":
                     id = ScriptBridge.ExtractDelimited(g, "id");
                     if (registry[id] == null || registry[id] is System.DBNull)
-                        oi = null;
+                        popup = null;
                     else
-                        oi = registry[id];
+                        popup = registry[id];
                     break;
                 case "close":
                     id = ScriptBridge.ExtractDelimited(g, "id");
@@ -111,7 +111,7 @@ namespace jjj
                     }
                     break;
             }
-            return oi;
+            return popup;
         }
 
 
